@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class Title : MonoBehaviour {
+
+	public void GotoTown()
+	{
+		Application.LoadLevel ("town");
+	}
+}
