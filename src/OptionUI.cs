@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using Facebook.Unity;
-using Facebook.MiniJSON;
 
 public class OptionUI : MonoBehaviour {
 

@@ -63,7 +63,7 @@ public class PassengerView : MonoBehaviour {
 
 		contentsLabel.text = level.ToString()+"  +"+SB.GET("score")+" "+((int)(PassengerDataManager.bonusByLevel[level-1]*100)).ToString()+"%\n";
 
-		contentsLabel.text = contentsLabel.text + (passenger.wantType == PERSON_WANT_TYPE.QUICKLY ? SB.GET("Fast_transport") : passenger.wantType == PERSON_WANT_TYPE.DO_NOT_COLLISION ? SB.GET("Do_not_bump") : SB.GET("Give_close_down"));
+		contentsLabel.text = contentsLabel.text + (passenger.wantType == PERSON_WANT_TYPE.TIME ? SB.GET("Fast_transport") : passenger.wantType == PERSON_WANT_TYPE.DO_NOT_COLLISION ? SB.GET("Do_not_bump") : SB.GET("Give_close_down"));
 
 		contentsLabel.text = contentsLabel.text + "\n" + MyPlayerPrefs.GetInt(passenger.UPID+"earnedCoin", 0).ToString("#,##0") + " "+SB.GET("coin")+"\n"+MyPlayerPrefs.GetInt(passenger.UPID+"killCount", 0);
 

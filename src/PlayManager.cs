@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using DG.Tweening;
 using UnityEngine.Advertisements;
 using UnityEngine.Analytics;
 
@@ -1251,9 +1250,12 @@ public class PlayManager : MonoBehaviour
 
     public void SetMissionFail()
     {
+        missionText.text = MissionManager.Instance.GetCurrentMissionText() + " " + SB.GET("FAIL");
     }
     public void SetMissionSuccess()
     {
+        isMissionSuccess = true;
+        missionText.text = MissionManager.Instance.GetCurrentMissionText() + " (" + missionCounter + "/" + MissionManager.Instance.GetcurrentMission().value + ") " + SB.GET("SUCCESS");
     }
 
     public void SetIncreaseMissionCount(int addCount)

@@ -248,14 +248,12 @@ public class Player : Vehicle
         {
             if (col.gameObject.tag == "Fuel")
             {
-                // Fuel pickups add raw units without the cap in AddFuel, so the tank can exceed
-                // fuelTankAmount and the gauge can read over 100%.
-                this.currentFuel += 10f;
+                AddFuel(10f);
                 GameObject.Destroy(col.gameObject);
             }
             if (col.gameObject.tag == "GenFuel")
             {
-                this.currentFuel += 5f;
+                AddFuel(5f);
                 GameObject.Destroy(col.gameObject);
             }
             // Every Item-layer trigger needs an Item component, whatever its tag.
@@ -452,7 +450,7 @@ public class Player : Vehicle
         distancePointByLeftTByArrivingDistance = (int)(Mathf.Clamp(distancePointByLeftTByArrivingDistance, 50f, Mathf.Infinity) * 0.12f);
 
         bool wantTypeComplete = false;
-        if (p.wantType == PERSON_WANT_TYPE.NONE)
+        if (p.wantType == PERSON_WANT_TYPE.TIME)
         {
             wantTypeComplete = isBoardingPerson ? this.realPassengerLeftTime > 5f : true;
         }

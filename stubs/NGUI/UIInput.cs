@@ -1,0 +1,13 @@
+// Stand-in for NGUI's UIInput: an input field whose value is its label's text.
+using UnityEngine;
+
+public class UIInput : MonoBehaviour
+{
+    public UILabel label;
+
+    public string value
+    {
+        get { return label != null ? label.text : ""; }
+        set { if (label != null) label.text = value; }
+    }
+}

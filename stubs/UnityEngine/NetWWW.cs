@@ -1,0 +1,110 @@
+// Stand-in for UnityEngine's WWW: file:// read at once, http(s) through HttpClient (honours HTTP_PROXY) on a Task.
+using System;
+using System.IO;
+using System.Net.Http;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+    /// <summary>A coroutine that yields a WWW waits until isDone.</summary>
+    public class WWW : CustomYieldInstruction, IDisposable
+    {
+        static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+
+        readonly CancellationTokenSource cancel = new CancellationTokenSource();
+        volatile bool done;
+        byte[] body;
+        string err;
+        Texture2D tex;
+
+        public string url { get; private set; }
+        public bool isDone => done;
+        public float progress => done ? 1f : 0f;
+
+        /// <summary>null on success; the failure or "CODE REASON" for a non-2xx answer.</summary>
+        public string error => done ? err : null;
+        public byte[] bytes => done ? (body ?? new byte[0]) : new byte[0];
+        public string text
+        {
+            get
+            {
+                byte[] b = bytes;
+                if (b.Length >= 3 && b[0] == 0xEF && b[1] == 0xBB && b[2] == 0xBF) return Encoding.UTF8.GetString(b, 3, b.Length - 3);
+                return Encoding.UTF8.GetString(b);
+            }
+        }
+
+        /// <summary>The bytes decoded as an image (an 8x8 texture when they are not one).</summary>
+        public Texture2D texture
+        {
+            get
+            {
+                if (!done) return null;
+                if (tex == null)
+                {
+                    tex = new Texture2D(2, 2);
+                    if (!tex.LoadImage(bytes)) { tex = new Texture2D(8, 8); }
+                }
+                return tex;
+            }
+        }
+
+        public override bool keepWaiting => !done;
+
+        public WWW(string url) { Start(url, null); }
+
+        public WWW(string url, WWWForm form) { Start(url, form); }
+
+        void Start(string url, WWWForm form)
+        {
+            this.url = url;
+            if (url != null && url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
+            {
+                string path = url.Substring("file://".Length);
+                try { path = Uri.UnescapeDataString(path); body = File.ReadAllBytes(path); }
+                catch (Exception e) { err = "Couldn't open file " + path + ": " + e.Message; }
+                done = true;
+                return;
+            }
+            if (url == null || !(url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || url.StartsWith("https://", StringComparison.OrdinalIgnoreCase)))
+            {
+                err = "Unsupported URL: " + url;
+                done = true;
+                return;
+            }
+            byte[] post = form != null ? form.data : null;
+            Task.Run(async () =>
+            {
+                try
+                {
+                    HttpResponseMessage r;
+                    if (post != null)
+                    {
+                        var content = new ByteArrayContent(post);
+                        content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/x-www-form-urlencoded");
+                        r = await client.PostAsync(url, content, cancel.Token).ConfigureAwait(false);
+                    }
+                    else r = await client.GetAsync(url, cancel.Token).ConfigureAwait(false);
+                    using (r)
+                    {
+                        body = await r.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
+                        if (!r.IsSuccessStatusCode) err = ((int)r.StatusCode) + " " + r.ReasonPhrase;
+                    }
+                }
+                catch (Exception e)
+                {
+                    err = e is TaskCanceledException && !cancel.IsCancellationRequested ? "Request timeout" : e.Message;
+                }
+                finally { done = true; }
+            });
+        }
+
+        /// <summary>Stops a request that is still running.</summary>
+        public void Dispose()
+        {
+            try { cancel.Cancel(); } catch (ObjectDisposedException) { }
+        }
+    }
+}
