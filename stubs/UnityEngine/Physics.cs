@@ -51,8 +51,9 @@ namespace UnityEngine
         static List<Entry> Gather(bool withBodies)
         {
             var list = new List<Entry>();
-            foreach (Collider c in UnityEngine.Object.FindObjectsOfType<Collider>())
+            foreach (UnityEngine.Object o in Engine.FindObjects(typeof(Collider)))
             {
+                var c = (Collider)o;
                 if (!Alive(c) || !c.enabled || !c.gameObject.activeInHierarchy) continue;
                 var e = new Entry { c = c, t = c.transform, trigger = c.isTrigger };
                 if (withBodies) e.rb = c.attachedRigidbody;
@@ -83,8 +84,9 @@ namespace UnityEngine
 
             // 1. move bodies
             bool moved = false;
-            foreach (Rigidbody rb in UnityEngine.Object.FindObjectsOfType<Rigidbody>())
+            foreach (UnityEngine.Object ob in Engine.FindObjects(typeof(Rigidbody)))
             {
+                var rb = (Rigidbody)ob;
                 if (!Alive(rb) || rb.isKinematic || rb.sleeping || !rb.gameObject.activeInHierarchy) continue;
                 Vector3 v = rb.velocity;
                 if (rb.useGravity) v += gravity * step;
@@ -118,7 +120,6 @@ namespace UnityEngine
                     }
                 }
                 bt.position = bt.position + d;
-                moved = true;
 
                 Vector3 w = rb.angularVelocity;
                 if (!rb.freezeRotation && w.sqrMagnitude > 0f)
@@ -131,11 +132,14 @@ namespace UnityEngine
                 rb.velocity = v;
                 if (mine != null)
                     foreach (Entry o in mine) o.c.WorldBox(out o.min, out o.max);
+                moved = true;
             }
 
-            // boxes of everything carried along (children with bodies of their own too)
+            // boxes of everything carried along (children with bodies of their own too: every
+            // collider below a body has an attachedRigidbody)
             if (moved)
-                foreach (Entry e in all) e.c.WorldBox(out e.min, out e.max);
+                foreach (Entry e in all)
+                    if (!ReferenceEquals(e.rb, null)) e.c.WorldBox(out e.min, out e.max);
 
             // 2. overlaps that start this step
             var now = new HashSet<Pair>();

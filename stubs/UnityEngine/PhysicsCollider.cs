@@ -47,10 +47,17 @@ namespace UnityEngine
 
         internal override void WorldBox(out Vector3 min, out Vector3 max)
         {
-            Transform t = transform;
-            Vector3 s = t.lossyScale;
-            Quaternion q = t.rotation;
-            Vector3 c = t.position + q * new Vector3(center.x * s.x, center.y * s.y, center.z * s.z);
+            // one walk up the hierarchy: world point of `center`, world rotation, lossy scale
+            Vector3 c = center, s = Vector3.one;
+            Quaternion q = Quaternion.identity;
+            for (Transform t = transform; !ReferenceEquals(t, null); t = t.m_parent)
+            {
+                Vector3 ls = t.localScale;
+                Quaternion lr = t.localRotation;
+                c = lr * new Vector3(c.x * ls.x, c.y * ls.y, c.z * ls.z) + t.localPosition;
+                q = lr * q;
+                s = new Vector3(s.x * ls.x, s.y * ls.y, s.z * ls.z);
+            }
             float hx = Math.Abs(size.x * s.x) * 0.5f, hy = Math.Abs(size.y * s.y) * 0.5f, hz = Math.Abs(size.z * s.z) * 0.5f;
             // rows of the rotation matrix, absolute values
             float x = q.x, y = q.y, z = q.z, w = q.w;
