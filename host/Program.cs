@@ -151,8 +151,11 @@ namespace TaxiHost
                     if (!w.enabled)
                         continue;
                     string alpha = w.alpha < 1f ? string.Format(" (alpha {0:0.00})", w.alpha) : "";
+                    // a tinted label (the player's own leaderboard row, the FPS band) shows its colour
+                    Color c = w.color;
+                    string tint = c.r < 1f || c.g < 1f || c.b < 1f ? string.Format(" (color {0:X2}{1:X2}{2:X2})", (int)(c.r * 255), (int)(c.g * 255), (int)(c.b * 255)) : "";
                     if (w is UILabel label && !string.IsNullOrEmpty(label.text))
-                        sb.AppendLine(PathOf(g) + ": " + label.text.Replace("\n", "\\n") + alpha);
+                        sb.AppendLine(PathOf(g) + ": " + label.text.Replace("\n", "\\n") + tint + alpha);
                     else if (w is UITexture tex && (tex.mainTexture != null || tex.fillAmount < 1f))
                         sb.AppendLine(PathOf(g) + " [" + (tex.mainTexture != null ? "texture " + tex.mainTexture.width + "x" + tex.mainTexture.height : "no texture")
                             + (tex.fillAmount < 1f ? string.Format(" fill {0:0.00}", tex.fillAmount) : "") + "]" + alpha);

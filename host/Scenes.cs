@@ -157,8 +157,8 @@ namespace TaxiHost
             Obj("MissionManager").AddComponent<MissionManager>();
 
             var sound = Obj("SoundManager").AddComponent<SoundManager>();
-            sound.bgmSource = Obj("BGM", sound.transform).AddComponent<AudioSource>();
-            sound.source = Obj("SFX", sound.transform).AddComponent<AudioSource>();
+            sound.bgmSource = Obj("BgmSource", sound.transform).AddComponent<AudioSource>();
+            sound.source = Obj("SfxSource", sound.transform).AddComponent<AudioSource>();
             sound.clips = SoundNames.Select(n => AudioClip.Create(n, 1, 1, 44100, false)).ToArray();
             sound.mainBGM = AudioClip.Create("MainBGM", 1, 1, 44100, false);
             sound.gameBGM = AudioClip.Create("GameBGM", 1, 1, 44100, false);
@@ -167,6 +167,7 @@ namespace TaxiHost
 
             // the player's taxi: the car model is put under it by PlayManager
             var playerObj = Obj("Player");
+            playerObj.layer = LayerMask.NameToLayer("Player");
             var body = playerObj.AddComponent<Rigidbody>();
             body.drag = 0.5f;
             playerObj.AddComponent<AudioSource>();
@@ -346,6 +347,7 @@ namespace TaxiHost
             {
                 pm.passengerTexture[i] = Tex(game, "Passenger" + (i + 1), false, 350 + i * 130, 273);
                 Label(pm.passengerTexture[i].transform, "Destination", "", 0, -60);
+                Tex(pm.passengerTexture[i].transform, "Slot", true);
             }
             pm.passengerLeftTimeLabel = Label(game, "LeftTime", "", 480, 190);
             pm.arrow.distanceLabel = Label(game, "ArrowDistance", "", 0, 200);
@@ -363,6 +365,7 @@ namespace TaxiHost
             pm.policeArrestGauge = Tex(gaugeRoot.transform, "ArrestGauge", true);
 
             pm.skillButton = HoldButton(game, "Skill", playerObj, "OnPressSkill", null, 500, -100);
+            Tex(pm.skillButton.transform, "SkillIcon", true);
             HoldButton(game, "Up", playerObj, "OnPressUp", "OnReleaseUp", 560, -200);
             HoldButton(game, "Down", playerObj, "OnPressDown", "OnReleaseDown", 560, -300);
             // the steering area: its centre is at screen x 200 (press with X below it steers left)
@@ -470,6 +473,8 @@ namespace TaxiHost
 
             option.facebookButton = IconButton(panel, "FacebookLogin", o, "OnClickFacebook", -300, 0);
             option.facebookButton.transform.Find("icon").gameObject.SetActive(false);
+            option.facebookButton.GetComponentInChildren<UILabel>().text = "Facebook\nLogin";
+            option.facebookButton.transform.Find("icon2").GetComponent<UITexture>().enabled = false;
             Tex(option.facebookButton.transform, "Balloon", true);
             Button(panel, "FriendButton", o, "OnClickFacebookFriend", null, 0, 0);
             option.facebookLikeButton = Button(panel, "Like", o, "OnClickLike", null, 300, 0);

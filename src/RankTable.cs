@@ -65,6 +65,7 @@ public class RankTable : MonoBehaviour {
 		
 		GooglePlayManager.ActionScoresListLoaded -= OnTodayScoreLoaded;
 		if(result.IsSucceeded) {
+			Reset();
 			List<GPScore> rankData = SA_Singleton<GooglePlayManager>.Instance.GetLeaderBoard(LeaderboardId).GetScoresList(GPBoardTimeSpan.TODAY, GPCollectionType.GLOBAL);
 			// Sorted by rank ascending so the rows read top-down whatever order the scores arrive
 			// in.
@@ -97,6 +98,7 @@ public class RankTable : MonoBehaviour {
 		
 		GooglePlayManager.ActionScoresListLoaded -= OnAllScoreLoaded;
 		if(result.IsSucceeded) {
+			Reset();
 			List<GPScore> rankData = SA_Singleton<GooglePlayManager>.Instance.GetLeaderBoard(LeaderboardId).GetScoresList(GPBoardTimeSpan.ALL_TIME, GPCollectionType.GLOBAL);
 			rankData.Sort(CompareScore);
 			int i = 0;

@@ -11,6 +11,11 @@ public class UICenterOnChild : MonoBehaviour
 
     public GameObject centeredObject { get { return mCenteredObject; } }
 
+    // As in NGUI, the view centres itself when it starts and when it is shown again.
+    void Start() { Recenter(); }
+
+    void OnEnable() { Recenter(); }
+
     public void CenterOn(Transform target)
     {
         if (target == null) return;

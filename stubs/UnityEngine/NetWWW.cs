@@ -11,13 +11,32 @@ namespace UnityEngine
     /// <summary>A coroutine that yields a WWW waits until isDone.</summary>
     public class WWW : CustomYieldInstruction, IDisposable
     {
-        static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+        static readonly System.Collections.Generic.Dictionary<string, HttpClient> clients = new System.Collections.Generic.Dictionary<string, HttpClient>();
+
+        /// <summary>HTTP_PROXY is read at each http request, so a process (a test) that sets it late
+        /// is heard too: one client a proxy value.</summary>
+        static HttpClient Client(string url)
+        {
+            string proxy = !url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) ? ""
+                : Environment.GetEnvironmentVariable("http_proxy") ?? Environment.GetEnvironmentVariable("HTTP_PROXY") ?? "";
+            lock (clients)
+            {
+                if (!clients.TryGetValue(proxy, out HttpClient c))
+                {
+                    var handler = new HttpClientHandler();
+                    if (proxy != "") handler.Proxy = new System.Net.WebProxy(proxy);
+                    clients[proxy] = c = new HttpClient(handler) { Timeout = TimeSpan.FromSeconds(30) };
+                }
+                return c;
+            }
+        }
 
         readonly CancellationTokenSource cancel = new CancellationTokenSource();
         volatile bool done;
         byte[] body;
         string err;
         Texture2D tex;
+        Task task;
 
         public string url { get; private set; }
         public bool isDone => done;
@@ -51,7 +70,19 @@ namespace UnityEngine
             }
         }
 
-        public override bool keepWaiting => !done;
+        /// <summary>A coroutine polling a running request waits for it up to 5 s of real time, so
+        /// answers from a local server arrive on a predictable frame; after that it polls again.</summary>
+        public override bool keepWaiting
+        {
+            get
+            {
+                if (!done && task != null)
+                {
+                    try { task.Wait(TimeSpan.FromSeconds(5)); } catch (AggregateException) { }
+                }
+                return !done;
+            }
+        }
 
         public WWW(string url) { Start(url, null); }
 
@@ -75,7 +106,7 @@ namespace UnityEngine
                 return;
             }
             byte[] post = form != null ? form.data : null;
-            Task.Run(async () =>
+            task = Task.Run(async () =>
             {
                 try
                 {
@@ -84,9 +115,9 @@ namespace UnityEngine
                     {
                         var content = new ByteArrayContent(post);
                         content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/x-www-form-urlencoded");
-                        r = await client.PostAsync(url, content, cancel.Token).ConfigureAwait(false);
+                        r = await Client(url).PostAsync(url, content, cancel.Token).ConfigureAwait(false);
                     }
-                    else r = await client.GetAsync(url, cancel.Token).ConfigureAwait(false);
+                    else r = await Client(url).GetAsync(url, cancel.Token).ConfigureAwait(false);
                     using (r)
                     {
                         body = await r.Content.ReadAsByteArrayAsync().ConfigureAwait(false);

@@ -33,7 +33,7 @@ namespace UnityEngine
         {
             format = f;
             string n = f.ToString();
-            alpha = !(n == "RGB24" || n == "RGB565" || n.Contains("RGB4") || n.Contains("RGB2") || n == "DXT1" || n == "ETC_RGB4" || n == "ETC2_RGB");
+            alpha = !(n == "RGB24" || n == "RGB565" || n == "DXT1" || n == "ETC_RGB4" || n == "ETC2_RGB");
         }
 
         public override int width { get => w; set { } }

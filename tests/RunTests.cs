@@ -1,0 +1,401 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using State = Person.PERSON_STATE;
+
+/// <summary>Jobs 6 to 16: a run from Play to its result, and the rules they rest on.</summary>
+public class RunTests
+{
+    static Player Taxi { get { return PlayManager.Instance.player; } }
+    static Vector3 At { get { return Taxi.transform.position; } }
+
+    /// <summary>Play from the menu and touch to start.</summary>
+    static Game Started(Game game = null)
+    {
+        game = (game ?? new Game().Town()).NewRun();
+        game.Run("click TouchToStart");
+        return game;
+    }
+
+    static void Until(Game game, Func<bool> done, int maxFrames = 3000)
+    {
+        for (int i = 0; i < maxFrames && !done(); i++)
+            game.Run("frames 1");
+        Assert.True(done(), "not reached in " + maxFrames + " frames");
+    }
+
+    static Person Boarded(Game game, int count = 1)
+    {
+        Until(game, () => Taxi.passengers.Count == count, 600);
+        return Taxi.passengers[count - 1];
+    }
+
+    /// <summary>Holds up toward the passenger's destination and lets go so the taxi coasts to a stop there.</summary>
+    static Person Deliver(Game game)
+    {
+        Person p = Boarded(game);
+        float z = p.destination.transform.position.z;
+        game.Run("press Up");
+        Until(game, () => z - At.z < Taxi.RealSpeed * 0.5f);
+        game.Run("release Up");
+        Until(game, () => p.state == State.ARRIVED, 600);
+        return p;
+    }
+
+    /// <summary>Steers left until heading west, then drives off the ground's left edge.</summary>
+    static void DriveIntoWater(Game game)
+    {
+        game.Run("press Up", "press LR 100 300");
+        Until(game, () => Taxi.transform.forward.x < -0.9f);
+        game.Run("release LR");
+        Until(game, () => PlayManager.Instance.State == GAME_STATE.RESULT);
+    }
+
+    static int Number(string label) { return int.Parse(label.Split(' ')[0]); }
+
+    [Fact]
+    public void Job06_FirstRunReadsTheTutorialAndPutsFuelOnAnItemSpot()
+    {
+        using (var game = new Game().Town())
+        {
+            game.Run("click Play", "frames 30");
+            Assert.Equal("Tutorial", game.Text("TutorialTitle"));
+            foreach (int page in new[] { 1, 2, 3 })
+            {
+                Assert.Equal(SB.GET("tutorial" + page), game.Text("TutorialText"));
+                game.Run("click TutorialNext");
+            }
+            Assert.False(Session("TutorialPanel").activeInHierarchy);
+            var fuel = GameObject.FindGameObjectsWithTag("Fuel").Single();
+            Assert.Contains(PlayManager.Instance.itemGenPositions, s => s.transform.position == fuel.transform.position);
+            // cars stand on waypoints of their paths
+            foreach (AICar car in UnityEngine.Object.FindObjectsOfType<AICar>())
+                Assert.Contains(car.path.GetPathPoints(false), w => w == car.transform.position);
+        }
+    }
+
+    static GameObject Session(string name) { return TaxiHost.Session.Find(name); }
+
+    [Fact]
+    public void Job07_TouchToStartPlaysWavesAndDrivesTheTraffic()
+    {
+        using (var game = new Game().Town().NewRun())
+        {
+            AICar car = UnityEngine.Object.FindObjectsOfType<AICar>().First();
+            Vector3 from = car.transform.position;
+            game.Run("frames 60");
+            Assert.Equal(from, car.transform.position);
+            game.Run("click TouchToStart", "frames 60");
+            Assert.Equal(GAME_STATE.PLAYING, PlayManager.Instance.State);
+            Assert.DoesNotContain("Touch to Start", game.Screen);
+            Assert.InRange(Vector3.Distance(from, car.transform.position), 10f, 15.5f);
+            Assert.Contains(UnityEngine.Object.FindObjectsOfType<Person>(), p => p.GetComponentInChildren<Animator>().CurrentState == "Idle_Wave");
+        }
+    }
+
+    [Fact]
+    public void Job08_UpDownSteerWheelsAndTheCamera()
+    {
+        using (var game = Started())
+        {
+            Transform cam = PlayManager.Instance.targetCamera.transform;
+            game.Run("frames 60");
+            // the building behind the start (z -22..-16) pulls the camera in front of it
+            Assert.InRange(cam.position.z, -16.1f, -10f);
+            game.Run("click Camera", "frames 120");
+            Assert.Equal(50f, PlayManager.Instance.targetCamera.myCamera.fieldOfView);
+            Assert.InRange(cam.position.y, 6f, 8f);
+            game.Run("click Camera", "frames 10");
+            Assert.Equal(45f, PlayManager.Instance.targetCamera.myCamera.fieldOfView);
+
+            Transform wheel = Taxi.GetComponentInChildren<Wheel>().transform;
+            Quaternion still = wheel.localRotation;
+            game.Run("press Up", "frames 60");
+            Assert.True(Taxi.RealSpeed > 10f && At.z > 5f);
+            Assert.NotEqual(still, wheel.localRotation);
+            game.Run("press LR 100 300", "frames 30");
+            Assert.True(Taxi.transform.forward.x < -0.1f, "steers left");
+            game.Run("release LR", "press LR 300 300", "frames 60");
+            Assert.True(Taxi.transform.forward.x > 0f, "steers right");
+            game.Run("release LR", "release Up", "frames 120");
+            Assert.Equal(0f, Taxi.RealSpeed);
+            game.Run("press Down", "frames 30");
+            Assert.True(Taxi.RealSpeed < 0f);
+        }
+    }
+
+    [Fact]
+    public void Job09_APassengerNearTheStartBoards()
+    {
+        using (var game = Started())
+        {
+            Person p = Boarded(game);
+            string place = p.destination.name;
+            Assert.Equal("person" + p.modelIndex.ToString("00") + "_face", Session("Passenger1").GetComponent<UITexture>().mainTexture.name);
+            Assert.Equal(SB.GET(place), game.Text("Passenger1/Destination"));
+            game.Run("frames 2");
+            Assert.NotEmpty(game.Text("LeftTime"));
+            Assert.Equal(SB.GET(place) + "\n" + (Vector3.Distance(At, p.destination.transform.position) * 1.5f).ToString("0") + "m", game.Text("ArrowDistance"));
+            Assert.NotNull(p.destination.transform.Find("DestinationEffect(Clone)"));
+            Assert.True(p.transform.Find("stars/star1").gameObject.activeSelf);
+            Assert.False(p.transform.Find("stars/star2").gameObject.activeSelf);
+        }
+    }
+
+    [Fact]
+    public void Job10_StoppingAtTheDestinationPaysAndDropsFuel()
+    {
+        using (var game = Started())
+        {
+            Person p = Deliver(game);
+            string[] earned = game.Text("Earned").Split('\n');
+            int coin = Number(earned[0].Replace("[FFFF00]+", "")), score = Number(earned[1].TrimStart('+'));
+            Assert.True(coin > 0 && score > 0);
+            Assert.StartsWith("Combo 1", game.Text("Combo"));
+            game.Run("frames 300");
+            Assert.Equal(coin + " coin", game.Text("GamePanel/Coin"));
+            Assert.Equal(score.ToString(), game.Text("Score"));
+            Assert.Equal(coin, PlayerPrefs.GetInt(p.UPID + "earnedCoin"));
+            Assert.Equal(score, PlayerPrefs.GetInt(p.UPID + "Exp"));
+            Assert.True(p == null, "the person is gone");
+            Assert.Equal(28, UnityEngine.Object.FindObjectsOfType<Person>().Length);
+
+            // the dropped fuel has come down to 1.5 and can be picked up: +5
+            var drop = GameObject.FindGameObjectsWithTag("GenFuel").Single();
+            Assert.Equal(1.5f, drop.transform.position.y);
+            Assert.True(drop.GetComponent<Collider>().enabled);
+            float fuel = Taxi.CurrentFuel;
+            Taxi.transform.position = new Vector3(drop.transform.position.x, At.y, drop.transform.position.z);
+            game.Run("frames 2");
+            Assert.InRange(Taxi.CurrentFuel - fuel, 4.9f, 5f);
+            Assert.Empty(GameObject.FindGameObjectsWithTag("GenFuel"));
+        }
+    }
+
+    [Fact]
+    public void Job11_ThePassengerLeavesWhenTheTimerRunsOut()
+    {
+        using (var game = Started())
+        {
+            Deliver(game);
+            Person q = Boarded(game);
+            game.Run("frames 2");
+            // the limit: 0.12 s a unit, x2 before the newbie missions end, -2.5% a combo step
+            float limit = Vector3.Distance(q.boardingPos, q.destination.transform.position) * 0.12f * 2f * 0.975f;
+            Assert.InRange(int.Parse(game.Text("LeftTime")), (int)limit - 1, (int)limit);
+            game.Run("frames " + (int)(limit * 60 - 90));
+            Assert.Equal(State.BOARDING, q.state);
+            game.Run("frames 120");
+            Assert.Equal(State.ARRIVED, q.state);
+            Assert.Equal(1, PlayManager.Instance.lostPassengerCount);
+            Assert.Equal("Combo 0", game.Text("Combo"));
+            Assert.DoesNotContain("LeftTime", game.Screen);
+            Assert.Equal("", game.Text("Passenger1/Destination"));
+        }
+    }
+
+    [Fact]
+    public void Job12_FuelDrainsAndItemsFillUpToTheTank()
+    {
+        using (var game = Started())
+        {
+            game.Run("press Up");
+            Until(game, () => GameObject.FindGameObjectsWithTag("Fuel").Length == 0, 600);
+            Assert.InRange(Taxi.CurrentFuel, 99.9f, 100f);
+            Assert.DoesNotContain(true, PlayManager.Instance.itemGenChecker);
+            game.Run("release Up", "frames 1");
+            float fuel = Taxi.CurrentFuel;
+            game.Run("frames 600");
+            Assert.InRange(Taxi.CurrentFuel, fuel - 12.05f, fuel - 11.95f);
+            float left = Taxi.CurrentFuel / 100f;
+            Assert.Equal((int)(left * 100) + "%", game.Text("FuelLabel"));
+            Assert.Equal(left, PlayManager.Instance.fuelBar.fillAmount);
+            Assert.True(Quaternion.Angle(Quaternion.Euler(0, 0, -120f * left + 60f), PlayManager.Instance.fuelNeedle.transform.localRotation) < 0.1f);
+        }
+    }
+
+    [Fact]
+    public void Job13_RunningDryEndsTheRunAndSavesTheRecord()
+    {
+        using (var game = Started())
+        {
+            Deliver(game);
+            game.Run("frames 120");
+            string[] hud = { game.Text("Score"), Number(game.Text("GamePanel/Coin")).ToString() };
+            Until(game, () => PlayManager.Instance.State == GAME_STATE.RESULT, 6000);
+            Assert.Equal("FUEL SHORTAGE", game.Text("GameOver"));
+            Assert.StartsWith(hud[0] + "\n" + hud[1] + "\n1\n", game.Text("ResultValues"));
+            Assert.True(Session("NewRecord").activeInHierarchy);
+            Assert.Equal("SUCCESS", game.Text("MissionSuccess"));
+            Assert.Equal(int.Parse(hud[0]), PlayerPrefs.GetInt("BestScore"));
+            Assert.Equal(int.Parse(hud[1]), PlayerPrefs.GetInt("CurrentCoin"));
+            Assert.Equal(hud[1] + " coin", game.Text("Coins"));
+        }
+    }
+
+    [Fact]
+    public void Job14_DrivingOffTheSideEndsWasted()
+    {
+        using (var game = Started())
+        {
+            DriveIntoWater(game);
+            Assert.Equal("WASTED", game.Text("GameOver"));
+            Assert.True(Taxi.FallIntoWater && At.x < -30f);
+            Assert.Equal(40, EngineHost.AllGameObjects().Count(g => g.name == "WaterCube(Clone)"));
+            Assert.True(Session("ResultPanel").activeInHierarchy);
+            Assert.False(Session("GamePanel").activeInHierarchy);
+        }
+    }
+
+    [Fact]
+    public void Job15_PauseStopsTimeAndResumeGoesOn()
+    {
+        using (var game = Started())
+        {
+            game.Run("frames 120", "press Up", "frames 30", "click Pause");
+            Vector3 where = At;
+            float fuel = Taxi.CurrentFuel;
+            game.Run("frames 120");
+            Assert.Equal(0f, Time.timeScale);
+            Assert.Equal(where, At);
+            Assert.Equal(fuel, Taxi.CurrentFuel);
+            Assert.True(Session("PauseMenu").activeInHierarchy);
+            Assert.False(SoundManager.Instance.bgmSource.isPlaying);
+            game.Run("click Resume", "frames 30");
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(Session("PauseMenu").activeInHierarchy);
+            Assert.True(SoundManager.Instance.bgmSource.isPlaying);
+            Assert.True(At.z > where.z && Taxi.CurrentFuel < fuel);
+        }
+    }
+
+    [Fact]
+    public void Job16_CountersRollUpThenRetryAndHome()
+    {
+        using (var game = Started())
+        {
+            Deliver(game);
+            int score = int.Parse(game.Text("Earned").Split('+')[2].Split(' ')[0]);
+            game.Run("frames 1");
+            Assert.InRange(int.Parse(game.Text("Score")), 1, score - 1);
+            game.Run("frames 60");
+            Assert.Equal(score.ToString(), game.Text("Score"));
+            int coin = Number(game.Text("GamePanel/Coin"));
+            DriveIntoWater(game);
+
+            GameObject cone = Session("TrafficCone");
+            cone.transform.position += Vector3.right * 5f;
+            game.Run("click Retry", "frames 30");
+            Assert.Equal(new Vector3(-12, 0.5f, 50), cone.transform.position);
+            Assert.Equal("Touch to Start", game.Text("TouchToStart"));
+            Assert.Equal("0", game.Text("Score"));
+            Assert.Equal("0 coin", game.Text("GamePanel/Coin"));
+            Assert.Equal("Best " + score, game.Text("GameBest"));
+            Assert.False(Session("TutorialPanel").activeInHierarchy);
+            Assert.Equal(Vector3.zero, new Vector3(At.x, 0, At.z));
+            Assert.Equal(28, UnityEngine.Object.FindObjectsOfType<Person>().Length);
+
+            game.Run("click TouchToStart");
+            DriveIntoWater(game);
+            game.Run("click Home", "frames 30");
+            Assert.Equal("Best " + score, game.Text("MenuBest"));
+            Assert.Equal(coin + " coin", game.Text("Coins"));
+        }
+    }
+
+    [Fact]
+    public void FareOfArriveByWantTypeMetAndMissed()
+    {
+        using (var game = Started())
+        {
+            // 200 units from boarding pay 10 coins, x1.5 when the want type is met (Yellow Cab: no bonus)
+            var cases = new[] {
+                (PERSON_WANT_TYPE.TIME, 0, true, 2f, 10), (PERSON_WANT_TYPE.TIME, 0, false, 2f, 15),
+                (PERSON_WANT_TYPE.CORRENT_GETOFF, 0, false, 2f, 15), (PERSON_WANT_TYPE.CORRENT_GETOFF, 0, false, 10f, 10),
+                (PERSON_WANT_TYPE.DO_NOT_COLLISION, 0, false, 2f, 15), (PERSON_WANT_TYPE.DO_NOT_COLLISION, 1, false, 2f, 10) };
+            foreach (var (want, bumps, late, off, coin) in cases)
+            {
+                Person p = Boarded(game);
+                p.wantType = want;
+                p.collisionCounter = bumps;
+                Vector3 to = p.destination.transform.position;
+                if (late)   // under 5 s of the real time left
+                    game.Run("frames " + (int)((Vector3.Distance(p.boardingPos, to) * 0.12f - 4.5f) * 60));
+                Vector3 stop = new Vector3(to.x, At.y, to.z + off);
+                p.boardingPos = stop - Vector3.forward * 200f;
+                int perfect = EngineHost.AllGameObjects().Count(g => g.name == "PerfectEffect(Clone)");
+                Taxi.transform.position = stop;
+                Until(game, () => p.state == State.ARRIVED, 5);
+                Assert.StartsWith("[FFFF00]+" + coin + " coin", game.Text("Earned"));
+                Assert.Equal(perfect + (coin == 15 ? 1 : 0), EngineHost.AllGameObjects().Count(g => g.name == "PerfectEffect(Clone)"));
+            }
+        }
+    }
+
+    [Fact]
+    public void FuelWarningsAt30And10Percent()
+    {
+        using (var game = Started())
+        {
+            GameObject warning = Session("FuelWarning");
+            Until(game, () => warning.activeSelf, 4000);
+            Assert.InRange(Taxi.CurrentFuel, 29.9f, 30f);
+            Assert.Equal("FUEL 30%", game.Text("FuelWarning"));
+            game.Run("frames 1");
+            Assert.Equal(Color.red, PlayManager.Instance.fuelBar.color);
+            game.Run("frames 120");
+            Assert.False(warning.activeSelf);
+            Until(game, () => warning.activeSelf, 1300);
+            Assert.InRange(Taxi.CurrentFuel, 9.9f, 10f);
+            Assert.Equal("FUEL 10%", game.Text("FuelWarning"));
+        }
+    }
+
+    [Fact]
+    public void TimeLimitIsOneTenthOfASecondAUnitAfterTheNewbieMissions()
+    {
+        string data = Game.NewFolder();
+        using (new Game(data: data))
+            PlayerPrefs.SetInt("IsNewbieMissionComplete", 1);
+        using (var game = Started(new Game(data: data).Town()))
+        {
+            Person p = Boarded(game);
+            game.Run("frames 2");
+            float limit = Vector3.Distance(p.boardingPos, p.destination.transform.position) * 0.12f;
+            Assert.InRange(int.Parse(game.Text("LeftTime")), (int)limit - 1, (int)limit);
+        }
+        System.IO.Directory.Delete(data, true);
+    }
+
+    [Fact]
+    public void BoardingOnlyWhenSlowAndNotFull()
+    {
+        string data = Game.NewFolder();
+        using (new Game(data: data))
+            PlayerPrefs.SetInt("CurrentUCID", 107);   // Rubbish Truck: two seats
+        using (var game = new Game(data: data).Town().NewRun())
+        {
+            game.Run("press Up", "click TouchToStart");
+            bool passedClose = false;
+            int seated = -1;
+            while (At.z < 50f)
+            {
+                game.Run("frames 1");
+                if (Taxi.RealSpeed < 20f)
+                    continue;
+                if (seated < 0)
+                    seated = Taxi.passengers.Count;
+                passedClose |= PlayManager.Instance.GetPeople().Any(q => q != null && q.state < State.BOARDING && Vector3.Distance(q.transform.position, At) < 5f);
+                Assert.Equal(seated, Taxi.passengers.Count);
+            }
+            Assert.True(passedClose, "a person stood within 5 units of the fast taxi");
+            game.Run("release Up");
+            Boarded(game, 2);
+            game.Run("frames 120");
+            Assert.Equal(2, Taxi.passengers.Count);
+            Assert.DoesNotContain(PlayManager.Instance.GetPeople(), q => q != null && q.state == State.FOUND_TAXI);
+        }
+        System.IO.Directory.Delete(data, true);
+    }
+}
