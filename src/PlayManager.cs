@@ -233,6 +233,13 @@ public class PlayManager : MonoBehaviour
         GameDataCloudManager.Instance.ValidateGameData();
     }
 
+    void OnDestroy()
+    {
+        // A reloaded town (after a cloud restore) subscribes its own manager again.
+        UM_GameServiceManager.OnPlayerConnected -= OnPlayerConnected;
+        UM_AdManager.OnInterstitialClosed -= OnInterstitialClosed;
+    }
+
     void OnInterstitialClosed()
     {
         // A fresh interstitial is loaded for the next game over.

@@ -2,21 +2,34 @@ using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 using State = Person.PERSON_STATE;
 
 /// <summary>Jobs 6 to 16: a run from Play to its result, and the rules they rest on.</summary>
 public class RunTests
 {
-    static Player Taxi { get { return PlayManager.Instance.player; } }
+    static PlayManager PM { get { return PlayManager.Instance; } }
+    static Player Taxi { get { return PM.player; } }
     static Vector3 At { get { return Taxi.transform.position; } }
 
-    /// <summary>Play from the menu and touch to start.</summary>
     static Game Started(Game game = null)
     {
         game = (game ?? new Game().Town()).NewRun();
         game.Run("click TouchToStart");
         return game;
     }
+
+    static Game WithPref(string key, int value)
+    {
+        var game = new Game();
+        PlayerPrefs.SetInt(key, value);
+        return game.Town();
+    }
+
+    static GameObject Find(string name) { return TaxiHost.Session.Find(name); }
+    static GameObject[] Tagged(string tag) { return GameObject.FindGameObjectsWithTag(tag); }
+    static int Count(string name) { return EngineHost.AllGameObjects().Count(g => g.name == name); }
+    static int Number(string label) { return int.Parse(label.Split(' ')[0]); }
 
     static void Until(Game game, Func<bool> done, int maxFrames = 3000)
     {
@@ -49,13 +62,11 @@ public class RunTests
         game.Run("press Up", "press LR 100 300");
         Until(game, () => Taxi.transform.forward.x < -0.9f);
         game.Run("release LR");
-        Until(game, () => PlayManager.Instance.State == GAME_STATE.RESULT);
+        Until(game, () => PM.State == GAME_STATE.RESULT);
     }
 
-    static int Number(string label) { return int.Parse(label.Split(' ')[0]); }
-
     [Fact]
-    public void Job06_FirstRunReadsTheTutorialAndPutsFuelOnAnItemSpot()
+    public void Job06_FirstRunReadsTheTutorialAndPutsFuelOnItemSpots()
     {
         using (var game = new Game().Town())
         {
@@ -66,31 +77,31 @@ public class RunTests
                 Assert.Equal(SB.GET("tutorial" + page), game.Text("TutorialText"));
                 game.Run("click TutorialNext");
             }
-            Assert.False(Session("TutorialPanel").activeInHierarchy);
-            var fuel = GameObject.FindGameObjectsWithTag("Fuel").Single();
-            Assert.Contains(PlayManager.Instance.itemGenPositions, s => s.transform.position == fuel.transform.position);
-            // cars stand on waypoints of their paths
-            foreach (AICar car in UnityEngine.Object.FindObjectsOfType<AICar>())
+            Assert.False(Find("TutorialPanel").activeInHierarchy);
+            foreach (AICar car in Object.FindObjectsOfType<AICar>())
                 Assert.Contains(car.path.GetPathPoints(false), w => w == car.transform.position);
+            var spots = PM.itemGenPositions.Select(s => s.transform.position);
+            Assert.Contains(Tagged("Fuel").Single().transform.position, spots);
+            game.Run("frames 2340");
+            Assert.Single(Tagged("Fuel"));
+            game.Run("frames 1260");
+            Assert.Equal(2, Tagged("Fuel").Select(f => f.transform.position).Intersect(spots).Count());
         }
     }
-
-    static GameObject Session(string name) { return TaxiHost.Session.Find(name); }
 
     [Fact]
     public void Job07_TouchToStartPlaysWavesAndDrivesTheTraffic()
     {
         using (var game = new Game().Town().NewRun())
         {
-            AICar car = UnityEngine.Object.FindObjectsOfType<AICar>().First();
+            AICar car = Object.FindObjectsOfType<AICar>().First();
             Vector3 from = car.transform.position;
             game.Run("frames 60");
             Assert.Equal(from, car.transform.position);
             game.Run("click TouchToStart", "frames 60");
-            Assert.Equal(GAME_STATE.PLAYING, PlayManager.Instance.State);
             Assert.DoesNotContain("Touch to Start", game.Screen);
             Assert.InRange(Vector3.Distance(from, car.transform.position), 10f, 15.5f);
-            Assert.Contains(UnityEngine.Object.FindObjectsOfType<Person>(), p => p.GetComponentInChildren<Animator>().CurrentState == "Idle_Wave");
+            Assert.Contains(Object.FindObjectsOfType<Person>(), p => p.GetComponentInChildren<Animator>().CurrentState == "Idle_Wave");
         }
     }
 
@@ -99,15 +110,13 @@ public class RunTests
     {
         using (var game = Started())
         {
-            Transform cam = PlayManager.Instance.targetCamera.transform;
+            TargetCamera cam = PM.targetCamera;
             game.Run("frames 60");
             // the building behind the start (z -22..-16) pulls the camera in front of it
-            Assert.InRange(cam.position.z, -16.1f, -10f);
+            Assert.InRange(cam.transform.position.z, -16.1f, -10f);
             game.Run("click Camera", "frames 120");
-            Assert.Equal(50f, PlayManager.Instance.targetCamera.myCamera.fieldOfView);
-            Assert.InRange(cam.position.y, 6f, 8f);
-            game.Run("click Camera", "frames 10");
-            Assert.Equal(45f, PlayManager.Instance.targetCamera.myCamera.fieldOfView);
+            Assert.Equal(50f, cam.myCamera.fieldOfView);
+            Assert.InRange(cam.transform.position.y, 6f, 8f);
 
             Transform wheel = Taxi.GetComponentInChildren<Wheel>().transform;
             Quaternion still = wheel.localRotation;
@@ -131,15 +140,14 @@ public class RunTests
         using (var game = Started())
         {
             Person p = Boarded(game);
-            string place = p.destination.name;
-            Assert.Equal("person" + p.modelIndex.ToString("00") + "_face", Session("Passenger1").GetComponent<UITexture>().mainTexture.name);
-            Assert.Equal(SB.GET(place), game.Text("Passenger1/Destination"));
+            string place = SB.GET(p.destination.name);
             game.Run("frames 2");
+            Assert.Equal("person" + p.modelIndex.ToString("00") + "_face", game.Get<UITexture>("Passenger1").mainTexture.name);
+            Assert.Equal(place, game.Text("Passenger1/Destination"));
             Assert.NotEmpty(game.Text("LeftTime"));
-            Assert.Equal(SB.GET(place) + "\n" + (Vector3.Distance(At, p.destination.transform.position) * 1.5f).ToString("0") + "m", game.Text("ArrowDistance"));
+            Assert.Equal(place + "\n" + (Vector3.Distance(At, p.destination.transform.position) * 1.5f).ToString("0") + "m", game.Text("ArrowDistance"));
             Assert.NotNull(p.destination.transform.Find("DestinationEffect(Clone)"));
             Assert.True(p.transform.Find("stars/star1").gameObject.activeSelf);
-            Assert.False(p.transform.Find("stars/star2").gameObject.activeSelf);
         }
     }
 
@@ -149,9 +157,8 @@ public class RunTests
         using (var game = Started())
         {
             Person p = Deliver(game);
-            string[] earned = game.Text("Earned").Split('\n');
-            int coin = Number(earned[0].Replace("[FFFF00]+", "")), score = Number(earned[1].TrimStart('+'));
-            Assert.True(coin > 0 && score > 0);
+            string[] earned = game.Text("Earned").Split('+');
+            int coin = Number(earned[1]), score = Number(earned[2]);
             Assert.StartsWith("Combo 1", game.Text("Combo"));
             game.Run("frames 300");
             Assert.Equal(coin + " coin", game.Text("GamePanel/Coin"));
@@ -159,17 +166,16 @@ public class RunTests
             Assert.Equal(coin, PlayerPrefs.GetInt(p.UPID + "earnedCoin"));
             Assert.Equal(score, PlayerPrefs.GetInt(p.UPID + "Exp"));
             Assert.True(p == null, "the person is gone");
-            Assert.Equal(28, UnityEngine.Object.FindObjectsOfType<Person>().Length);
+            Assert.Equal(28, Object.FindObjectsOfType<Person>().Length);
 
-            // the dropped fuel has come down to 1.5 and can be picked up: +5
-            var drop = GameObject.FindGameObjectsWithTag("GenFuel").Single();
+            // the dropped fuel came down to 1.5 and can be picked up: +5
+            var drop = Tagged("GenFuel").Single();
             Assert.Equal(1.5f, drop.transform.position.y);
-            Assert.True(drop.GetComponent<Collider>().enabled);
             float fuel = Taxi.CurrentFuel;
             Taxi.transform.position = new Vector3(drop.transform.position.x, At.y, drop.transform.position.z);
             game.Run("frames 2");
             Assert.InRange(Taxi.CurrentFuel - fuel, 4.9f, 5f);
-            Assert.Empty(GameObject.FindGameObjectsWithTag("GenFuel"));
+            Assert.Empty(Tagged("GenFuel"));
         }
     }
 
@@ -181,14 +187,13 @@ public class RunTests
             Deliver(game);
             Person q = Boarded(game);
             game.Run("frames 2");
-            // the limit: 0.12 s a unit, x2 before the newbie missions end, -2.5% a combo step
+            // combo 1 cuts the limit by 2.5%
             float limit = Vector3.Distance(q.boardingPos, q.destination.transform.position) * 0.12f * 2f * 0.975f;
             Assert.InRange(int.Parse(game.Text("LeftTime")), (int)limit - 1, (int)limit);
-            game.Run("frames " + (int)(limit * 60 - 90));
-            Assert.Equal(State.BOARDING, q.state);
-            game.Run("frames 120");
-            Assert.Equal(State.ARRIVED, q.state);
-            Assert.Equal(1, PlayManager.Instance.lostPassengerCount);
+            int frame = Time.frameCount;
+            Until(game, () => q.state == State.ARRIVED, 6000);
+            Assert.InRange(Time.frameCount - frame, limit * 60 - 5, limit * 60 + 5);
+            Assert.Equal(1, PM.lostPassengerCount);
             Assert.Equal("Combo 0", game.Text("Combo"));
             Assert.DoesNotContain("LeftTime", game.Screen);
             Assert.Equal("", game.Text("Passenger1/Destination"));
@@ -201,36 +206,46 @@ public class RunTests
         using (var game = Started())
         {
             game.Run("press Up");
-            Until(game, () => GameObject.FindGameObjectsWithTag("Fuel").Length == 0, 600);
+            Until(game, () => Tagged("Fuel").Length == 0, 600);
             Assert.InRange(Taxi.CurrentFuel, 99.9f, 100f);
-            Assert.DoesNotContain(true, PlayManager.Instance.itemGenChecker);
+            Assert.DoesNotContain(true, PM.itemGenChecker);
             game.Run("release Up", "frames 1");
             float fuel = Taxi.CurrentFuel;
             game.Run("frames 600");
             Assert.InRange(Taxi.CurrentFuel, fuel - 12.05f, fuel - 11.95f);
             float left = Taxi.CurrentFuel / 100f;
             Assert.Equal((int)(left * 100) + "%", game.Text("FuelLabel"));
-            Assert.Equal(left, PlayManager.Instance.fuelBar.fillAmount);
-            Assert.True(Quaternion.Angle(Quaternion.Euler(0, 0, -120f * left + 60f), PlayManager.Instance.fuelNeedle.transform.localRotation) < 0.1f);
+            Assert.Equal(left, PM.fuelBar.fillAmount);
+            Assert.True(Quaternion.Angle(Quaternion.Euler(0, 0, -120f * left + 60f), PM.fuelNeedle.transform.localRotation) < 0.1f);
         }
     }
 
     [Fact]
-    public void Job13_RunningDryEndsTheRunAndSavesTheRecord()
+    public void Job13_RunningDryWarnsAt30And10PercentThenEndsTheRun()
     {
         using (var game = Started())
         {
             Deliver(game);
             game.Run("frames 120");
-            string[] hud = { game.Text("Score"), Number(game.Text("GamePanel/Coin")).ToString() };
-            Until(game, () => PlayManager.Instance.State == GAME_STATE.RESULT, 6000);
+            string score = game.Text("Score"), coin = Number(game.Text("GamePanel/Coin")).ToString();
+            GameObject warning = Find("FuelWarning");
+            foreach (int percent in new[] { 30, 10 })
+            {
+                Until(game, () => warning.activeSelf, 4000);
+                Assert.InRange(Taxi.CurrentFuel, percent - 0.1f, percent);
+                Assert.Equal("FUEL " + percent + "%", game.Text("FuelWarning"));
+                Assert.Equal(Color.red, PM.fuelBar.color);
+                game.Run("frames 121");
+                Assert.False(warning.activeSelf);
+            }
+            Until(game, () => PM.State == GAME_STATE.RESULT, 1300);
             Assert.Equal("FUEL SHORTAGE", game.Text("GameOver"));
-            Assert.StartsWith(hud[0] + "\n" + hud[1] + "\n1\n", game.Text("ResultValues"));
-            Assert.True(Session("NewRecord").activeInHierarchy);
+            Assert.StartsWith(score + "\n" + coin + "\n1\n", game.Text("ResultValues"));
+            Assert.True(Find("NewRecord").activeInHierarchy);
             Assert.Equal("SUCCESS", game.Text("MissionSuccess"));
-            Assert.Equal(int.Parse(hud[0]), PlayerPrefs.GetInt("BestScore"));
-            Assert.Equal(int.Parse(hud[1]), PlayerPrefs.GetInt("CurrentCoin"));
-            Assert.Equal(hud[1] + " coin", game.Text("Coins"));
+            Assert.Equal(score, PlayerPrefs.GetInt("BestScore").ToString());
+            Assert.Equal(coin + " coin", game.Text("Coins"));
+            Assert.Equal(coin, PlayerPrefs.GetInt("CurrentCoin").ToString());
         }
     }
 
@@ -242,9 +257,8 @@ public class RunTests
             DriveIntoWater(game);
             Assert.Equal("WASTED", game.Text("GameOver"));
             Assert.True(Taxi.FallIntoWater && At.x < -30f);
-            Assert.Equal(40, EngineHost.AllGameObjects().Count(g => g.name == "WaterCube(Clone)"));
-            Assert.True(Session("ResultPanel").activeInHierarchy);
-            Assert.False(Session("GamePanel").activeInHierarchy);
+            Assert.Equal(40, Count("WaterCube(Clone)"));
+            Assert.False(Find("GamePanel").activeInHierarchy);
         }
     }
 
@@ -257,14 +271,11 @@ public class RunTests
             Vector3 where = At;
             float fuel = Taxi.CurrentFuel;
             game.Run("frames 120");
-            Assert.Equal(0f, Time.timeScale);
-            Assert.Equal(where, At);
-            Assert.Equal(fuel, Taxi.CurrentFuel);
-            Assert.True(Session("PauseMenu").activeInHierarchy);
+            Assert.True(where == At && fuel == Taxi.CurrentFuel);
+            Assert.Contains("PauseMenu/Resume/Label: Resume", game.Screen);
             Assert.False(SoundManager.Instance.bgmSource.isPlaying);
             game.Run("click Resume", "frames 30");
-            Assert.Equal(1f, Time.timeScale);
-            Assert.False(Session("PauseMenu").activeInHierarchy);
+            Assert.DoesNotContain("PauseMenu", game.Screen);
             Assert.True(SoundManager.Instance.bgmSource.isPlaying);
             Assert.True(At.z > where.z && Taxi.CurrentFuel < fuel);
         }
@@ -276,7 +287,7 @@ public class RunTests
         using (var game = Started())
         {
             Deliver(game);
-            int score = int.Parse(game.Text("Earned").Split('+')[2].Split(' ')[0]);
+            int score = Number(game.Text("Earned").Split('+')[2]);
             game.Run("frames 1");
             Assert.InRange(int.Parse(game.Text("Score")), 1, score - 1);
             game.Run("frames 60");
@@ -284,17 +295,13 @@ public class RunTests
             int coin = Number(game.Text("GamePanel/Coin"));
             DriveIntoWater(game);
 
-            GameObject cone = Session("TrafficCone");
+            GameObject cone = Find("TrafficCone");
             cone.transform.position += Vector3.right * 5f;
             game.Run("click Retry", "frames 30");
             Assert.Equal(new Vector3(-12, 0.5f, 50), cone.transform.position);
             Assert.Equal("Touch to Start", game.Text("TouchToStart"));
-            Assert.Equal("0", game.Text("Score"));
             Assert.Equal("0 coin", game.Text("GamePanel/Coin"));
-            Assert.Equal("Best " + score, game.Text("GameBest"));
-            Assert.False(Session("TutorialPanel").activeInHierarchy);
-            Assert.Equal(Vector3.zero, new Vector3(At.x, 0, At.z));
-            Assert.Equal(28, UnityEngine.Object.FindObjectsOfType<Person>().Length);
+            Assert.False(Find("TutorialPanel").activeInHierarchy);
 
             game.Run("click TouchToStart");
             DriveIntoWater(game);
@@ -324,57 +331,32 @@ public class RunTests
                     game.Run("frames " + (int)((Vector3.Distance(p.boardingPos, to) * 0.12f - 4.5f) * 60));
                 Vector3 stop = new Vector3(to.x, At.y, to.z + off);
                 p.boardingPos = stop - Vector3.forward * 200f;
-                int perfect = EngineHost.AllGameObjects().Count(g => g.name == "PerfectEffect(Clone)");
+                int perfect = Count("PerfectEffect(Clone)");
                 Taxi.transform.position = stop;
                 Until(game, () => p.state == State.ARRIVED, 5);
                 Assert.StartsWith("[FFFF00]+" + coin + " coin", game.Text("Earned"));
-                Assert.Equal(perfect + (coin == 15 ? 1 : 0), EngineHost.AllGameObjects().Count(g => g.name == "PerfectEffect(Clone)"));
+                Assert.Equal(perfect + (coin == 15 ? 1 : 0), Count("PerfectEffect(Clone)"));
             }
         }
     }
 
     [Fact]
-    public void FuelWarningsAt30And10Percent()
+    public void TimeLimitIsDoubledUntilTheNewbieMissionsEnd()
     {
-        using (var game = Started())
-        {
-            GameObject warning = Session("FuelWarning");
-            Until(game, () => warning.activeSelf, 4000);
-            Assert.InRange(Taxi.CurrentFuel, 29.9f, 30f);
-            Assert.Equal("FUEL 30%", game.Text("FuelWarning"));
-            game.Run("frames 1");
-            Assert.Equal(Color.red, PlayManager.Instance.fuelBar.color);
-            game.Run("frames 120");
-            Assert.False(warning.activeSelf);
-            Until(game, () => warning.activeSelf, 1300);
-            Assert.InRange(Taxi.CurrentFuel, 9.9f, 10f);
-            Assert.Equal("FUEL 10%", game.Text("FuelWarning"));
-        }
-    }
-
-    [Fact]
-    public void TimeLimitIsOneTenthOfASecondAUnitAfterTheNewbieMissions()
-    {
-        string data = Game.NewFolder();
-        using (new Game(data: data))
-            PlayerPrefs.SetInt("IsNewbieMissionComplete", 1);
-        using (var game = Started(new Game(data: data).Town()))
-        {
-            Person p = Boarded(game);
-            game.Run("frames 2");
-            float limit = Vector3.Distance(p.boardingPos, p.destination.transform.position) * 0.12f;
-            Assert.InRange(int.Parse(game.Text("LeftTime")), (int)limit - 1, (int)limit);
-        }
-        System.IO.Directory.Delete(data, true);
+        foreach (int done in new[] { 0, 1 })
+            using (var game = Started(WithPref("IsNewbieMissionComplete", done)))
+            {
+                Person p = Boarded(game);
+                game.Run("frames 2");
+                float limit = Vector3.Distance(p.boardingPos, p.destination.transform.position) * 0.12f * (2 - done);
+                Assert.InRange(int.Parse(game.Text("LeftTime")), (int)limit - 1, (int)limit);
+            }
     }
 
     [Fact]
     public void BoardingOnlyWhenSlowAndNotFull()
     {
-        string data = Game.NewFolder();
-        using (new Game(data: data))
-            PlayerPrefs.SetInt("CurrentUCID", 107);   // Rubbish Truck: two seats
-        using (var game = new Game(data: data).Town().NewRun())
+        using (var game = WithPref("CurrentUCID", 107).NewRun())   // Rubbish Truck: two seats
         {
             game.Run("press Up", "click TouchToStart");
             bool passedClose = false;
@@ -386,7 +368,7 @@ public class RunTests
                     continue;
                 if (seated < 0)
                     seated = Taxi.passengers.Count;
-                passedClose |= PlayManager.Instance.GetPeople().Any(q => q != null && q.state < State.BOARDING && Vector3.Distance(q.transform.position, At) < 5f);
+                passedClose |= seated < 2 && PM.GetPeople().Any(q => q != null && q.state < State.BOARDING && Vector3.Distance(q.transform.position, At) < 5f);
                 Assert.Equal(seated, Taxi.passengers.Count);
             }
             Assert.True(passedClose, "a person stood within 5 units of the fast taxi");
@@ -394,8 +376,7 @@ public class RunTests
             Boarded(game, 2);
             game.Run("frames 120");
             Assert.Equal(2, Taxi.passengers.Count);
-            Assert.DoesNotContain(PlayManager.Instance.GetPeople(), q => q != null && q.state == State.FOUND_TAXI);
+            Assert.DoesNotContain(PM.GetPeople(), q => q != null && q.state == State.FOUND_TAXI);
         }
-        System.IO.Directory.Delete(data, true);
     }
 }

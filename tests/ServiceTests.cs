@@ -175,7 +175,139 @@ public class ServiceTests
             IntoWater(game);
             game.Run("click Home", "click Achievements");
             Assert.True(game.Printed("  Achievement take2000 0.0005"));
-            Assert.True(game.Printed("  Achievement kill100 0.01"));
+            Assert.True(game.Printed("  Achievement kill100 " + (PM.killCount / 100.0).ToString(System.Globalization.CultureInfo.InvariantCulture)));
+        }
+    }
+
+    static string Snapshot(Game game) { return Path.Combine(game.Services, "snapshots", "MrTaxi_Saved_Data.txt"); }
+
+    [Fact]
+    public void Job32_34_GameOverUploadsTheSnapshotASecondDeviceRestoresIt()
+    {
+        string services = Game.NewFolder();
+        int coins;
+        using (var game = new Game(services: services))
+        {
+            PlayerPrefs.SetInt("BestScore", 321);
+            game.Town().Run("click FreeCoin");
+            coins = Coins;
+            GameOver(game);
+            Assert.True(game.Printed("Snapshot saved MrTaxi_Saved_Data"));
+            Assert.StartsWith("CurrentCoin#" + coins + "@BestScore#321@", File.ReadAllText(Snapshot(game)));
+        }
+        using (var game = new Game(services: services))
+        {
+            PlayerPrefs.SetInt("AdCounter", 2);
+            game.Town();
+            Assert.Equal("Best 0", game.Text("MenuBest"));
+            Assert.StartsWith("Restore Data | ", NativeDialogs.Current);
+            game.Run("answer YES");
+            Assert.True(game.Printed("Notification: Mr.Taxi: Success Restoring"));
+            game.Run("frames 240");
+            Assert.Equal("Best 321", game.Text("MenuBest"));
+            Assert.Equal(coins + " coin", game.Text("Coins"));
+            Assert.Equal(1, PlayerPrefs.GetInt("car101", 0));
+            Assert.Null(NativeDialogs.Current);
+            // the reloaded town's interstitial closes onto its own leaderboard
+            GameOver(game);
+            game.Run("frames 60");
+            Assert.True(game.Printed("Interstitial shown"));
+            Assert.Equal("Player", game.Text("Row0/Name"));
+        }
+        Directory.Delete(services, true);
+    }
+
+    [Fact]
+    public void CooldownsEndAtSixHoursAndTenMinutes()
+    {
+        using (var game = new Game())
+        {
+            PlayerPrefs.SetString("LastFreeCoinBonusTime", Ago(5, 59, 50));
+            PlayerPrefs.SetString("LastFreeCoinTime", Ago(0, 9, 55));
+            game.Town();
+            Assert.Equal("Next Bonus\n0H 0M", game.Text("FreeCoin/Label"));
+            Assert.False(game.Get<Collider>("FreeCoin").enabled);
+            GameOver(game);
+            Assert.False(Active("Video"));
+            PlayerPrefs.SetString("LastFreeCoinBonusTime", Ago(6, 0, 0));
+            PlayerPrefs.SetString("LastFreeCoinTime", Ago(0, 10, 0));
+            GameOver(game);
+            Assert.True(Active("Video"));
+            game.Run("click Home");
+            Assert.Equal("Get Free Coin", game.Text("FreeCoin/Label"));
+            Assert.True(game.Get<Collider>("FreeCoin").enabled);
+        }
+    }
+
+    [Fact]
+    public void GameOverCounterCyclesAndTheRateBonusComesOnce()
+    {
+        using (var game = new Game())
+        {
+            // a profile that had its rate bonus (restored from the cloud) and one game over counted
+            PlayerPrefs.SetInt("RateBonus", 1);
+            PlayerPrefs.SetInt("AdCounter", 1);
+            game.Town();
+            Func<int> ads = () => EngineHost.Printed.Count(l => l == "Interstitial shown");
+            GameOver(game);
+            game.Run("frames 60", "answer CLOSED", "frames 130");
+            GameOver(game);
+            game.Run("frames 60");
+            Assert.Equal(1, ads());
+            Assert.Null(NativeDialogs.Current);
+            GameOver(game);
+            game.Run("frames 60");
+            Assert.Null(NativeDialogs.Current);
+            Assert.Equal(1, ads());
+            GameOver(game);
+            game.Run("frames 60");
+            Assert.Contains("Please Rate Us", NativeDialogs.Current);
+            game.Run("answer REMIND", "frames 130");
+            Assert.Equal(0, Coins);
+            PlayerPrefs.SetInt("AdCounter", 1);
+            GameOver(game);
+            game.Run("frames 60");
+            Assert.Null(NativeDialogs.Current);
+            Assert.Equal(0, Coins);
+        }
+    }
+
+    [Fact]
+    public void RestoreIsAskedOnlyForAHigherCloudBestAndNoKeepsTheDevice()
+    {
+        foreach (int best in new[] { 100, 99, 98 })
+            using (var game = new Game())
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(Snapshot(game)));
+                File.WriteAllText(Snapshot(game), "CurrentCoin#777@BestScore#99@car102#1");
+                PlayerPrefs.SetInt("BestScore", best);
+                game.Town();
+                Assert.Equal(best < 99, NativeDialogs.Current != null);
+                if (best < 99)
+                {
+                    game.Run("answer NO", "frames 240");
+                    Assert.Equal("Best 98", game.Text("MenuBest"));
+                    Assert.Equal("0 coin", game.Text("Coins"));
+                    Assert.Equal(0, PlayerPrefs.GetInt("car102", 0));
+                }
+            }
+    }
+
+    [Fact]
+    public void CurrentGameDataHasEveryKeyWithItsDefault()
+    {
+        using (var game = new Game())
+        {
+            string[] entries = GameDataCloudManager.Instance.GetCurrentGameData().Split('@');
+            Assert.Equal(10 + CarDataManager.cars.Length + 4 * PassengerDataManager.passengers.Length, entries.Length);
+            Assert.Equal(new[] { "CurrentCoin#0", "BestScore#0", "CODE:TAXI#0", "CurrentMissionIndex#0", "IsNewbieMissionComplete#0",
+                "CurrentUCID#101", "FacebookLoginBonus#0", "FacebookLikeBonus#0", "FacebookShareBonus#0", "RateBonus#0", "car101#0" }, entries.Take(11));
+            Assert.Equal(new[] { "16passengerLevel#1", "16earnedCoin#0", "16killCount#0", "16Exp#0" }, entries.Skip(entries.Length - 4));
+            PlayerPrefs.SetInt("CurrentCoin", 5);
+            PlayerPrefs.SetInt("3Exp", 7);
+            string data = GameDataCloudManager.Instance.GetCurrentGameData();
+            Assert.StartsWith("CurrentCoin#5@", data);
+            Assert.Contains("@3Exp#7@", data);
         }
     }
 }

@@ -11,14 +11,7 @@ namespace UnityEngine
         internal float m_seconds;
         public WaitForSeconds(float seconds) { m_seconds = seconds; }
     }
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        float m_until;
-        public WaitForSecondsRealtime(float time) { m_until = Time.realtimeSinceStartup + time; }
-        public override bool keepWaiting => Time.realtimeSinceStartup < m_until;
-    }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -27,23 +20,10 @@ namespace UnityEngine
         public bool MoveNext() => keepWaiting;
         public virtual void Reset() { }
     }
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly System.Func<bool> m_p;
-        public WaitUntil(System.Func<bool> predicate) { m_p = predicate; }
-        public override bool keepWaiting => !m_p();
-    }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly System.Func<bool> m_p;
-        public WaitWhile(System.Func<bool> predicate) { m_p = predicate; }
-        public override bool keepWaiting => m_p();
-    }
 
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour m_owner;
-        internal IEnumerator m_root;
         internal string m_methodName;
         internal readonly List<IEnumerator> m_stack = new List<IEnumerator>();
         internal bool m_done;

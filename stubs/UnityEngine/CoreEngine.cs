@@ -257,7 +257,7 @@ namespace UnityEngine
 
         static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map, List<(Component, Component)> pairs)
         {
-            var go = new GameObject(src.name) { layer = src.layer, tag = src.tag, hideFlags = src.hideFlags };
+            var go = new GameObject(src.name) { layer = src.layer, tag = src.tag };
             go.m_activeSelf = src.m_activeSelf;
             map[src] = go;
             map[src.transform] = go.transform;
@@ -268,7 +268,6 @@ namespace UnityEngine
             {
                 if (c is Transform || c.m_destroyed) continue;
                 var d = (Component)Activator.CreateInstance(c.GetType(), true);
-                d.hideFlags = c.hideFlags;
                 if (c is Behaviour bs) ((Behaviour)d).m_enabled = bs.m_enabled;
                 Attach(go, d);
                 map[c] = d;
@@ -404,7 +403,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var co = new Coroutine { m_owner = owner, m_root = routine, m_methodName = methodName };
+            var co = new Coroutine { m_owner = owner, m_methodName = methodName };
             co.m_stack.Add(routine);
             Coroutines.Add(co);
             Step(co);
@@ -418,12 +417,6 @@ namespace UnityEngine
                 var c = Coroutines[i];
                 if (c.m_owner == (object)owner && !c.m_done && (which == null || which(c))) c.m_done = true;
             }
-        }
-        internal static bool HasCoroutine(MonoBehaviour owner, string methodName)
-        {
-            foreach (var c in Coroutines)
-                if (c.m_owner == (object)owner && !c.m_done && (methodName == null ? c.m_methodName != null && c.m_methodName.StartsWith("\u0001Invoke:") : c.m_methodName == methodName)) return true;
-            return false;
         }
 
         static void Step(Coroutine co)
@@ -446,7 +439,6 @@ namespace UnityEngine
                     case null: co.m_kind = 0; return;
                     case WaitForSeconds w: co.m_kind = 1; co.m_until = EngineHost.s_time + w.m_seconds; return;
                     case WaitForEndOfFrame _: co.m_kind = 2; return;
-                    case WaitForFixedUpdate _: co.m_kind = 0; return;
                     case CustomYieldInstruction cy:
                         if (!Safe(() => cy.keepWaiting)) continue;
                         co.m_kind = 3; co.m_waitOn = cy; return;
