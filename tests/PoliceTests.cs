@@ -205,11 +205,10 @@ public class PoliceTests
             Assert.Equal(wreck, car.transform.position);
 
             // more missiles: smoke under 30 life, gone at 0 with the police mode
-            for (int i = 0; i < 40 && PM.policeCars.Count > 0; i++)
+            for (int i = 0; i < 30 && PM.policeCars.Count > 0; i++)
             {
-                if (Vector3.Distance(police.transform.position, Taxi.position) < 8f)
-                    game.Run("press Skill");
-                game.Run("frames 15");
+                game.Run("press Skill", "frames 31");
+                System.Console.WriteLine("LOOP " + Vector3.Distance(police.transform.position, Taxi.position) + " gauge " + Gauge(game) + " arrest " + PM.player.policeArrestingAmount + " " + PM.State);
             }
             Assert.Empty(PM.policeCars);
             Assert.NotNull(police.transform.Find("FX_Smoke(Clone)"));

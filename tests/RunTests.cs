@@ -373,9 +373,11 @@ public class RunTests
             }
             Assert.True(passedClose, "a person stood within 5 units of the fast taxi");
             game.Run("release Up");
-            Boarded(game, 2);
+            Person second = Boarded(game, 2);
             game.Run("frames 120");
             Assert.Equal(2, Taxi.passengers.Count);
+            Assert.Equal(SB.GET(second.destination.name), game.Text("Passenger2/Destination"));
+            Assert.False(Find("Passenger3").activeSelf);
             Assert.DoesNotContain(PM.GetPeople(), q => q != null && q.state == State.FOUND_TAXI);
         }
     }

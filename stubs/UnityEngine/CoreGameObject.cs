@@ -24,15 +24,9 @@ namespace UnityEngine
             m_components.Add(m_transform);
             if (!m_template) Engine.RegisterObject(this);
         }
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (var t in components) AddComponent(t);
-        }
 
         public Transform transform => m_transform;
-        public GameObject gameObject => this;
         public string tag { get => m_tag; set => m_tag = value ?? "Untagged"; }
-        public bool CompareTag(string t) => m_tag == t;
         public bool activeSelf => m_activeSelf;
         public bool activeInHierarchy
         {
@@ -43,8 +37,6 @@ namespace UnityEngine
                 return true;
             }
         }
-        public bool active { get => activeInHierarchy; set => SetActive(value); }
-        public bool isStatic { get; set; }
 
         public void SetActive(bool value)
         {
@@ -52,10 +44,6 @@ namespace UnityEngine
             bool was = activeInHierarchy;
             m_activeSelf = value;
             if (was != activeInHierarchy) Engine.SyncSubtree(this);
-        }
-        public void SetActiveRecursively(bool value)
-        {
-            foreach (var t in m_transform.AllInSubtree()) t.gameObject.SetActive(value);
         }
 
         // ---- components ----
@@ -72,11 +60,6 @@ namespace UnityEngine
             foreach (var c in m_components) if (c is T t && !c.m_destroyed) return t;
             return default(T);
         }
-        public Component GetComponent(string type)
-        {
-            foreach (var c in m_components) if (!c.m_destroyed && (c.GetType().Name == type || c.GetType().FullName == type)) return c;
-            return null;
-        }
         public Component[] GetComponents(Type type)
         {
             var l = new List<Component>();
@@ -89,11 +72,6 @@ namespace UnityEngine
             foreach (var c in m_components) if (c is T t && !c.m_destroyed) l.Add(t);
             return l.ToArray();
         }
-        public void GetComponents<T>(List<T> results)
-        {
-            results.Clear();
-            results.AddRange(GetComponents<T>());
-        }
 
         IEnumerable<GameObject> Subtree(bool includeInactive)
         {
@@ -105,7 +83,6 @@ namespace UnityEngine
                 yield return go;
             }
         }
-        public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
             foreach (var go in Subtree(includeInactive)) { var c = go.GetComponent(type); if (c != null) return c; }
@@ -117,7 +94,6 @@ namespace UnityEngine
             foreach (var go in Subtree(includeInactive)) { var c = go.GetComponent<T>(); if (c != null) return c; }
             return default(T);
         }
-        public Component[] GetComponentsInChildren(Type type) => GetComponentsInChildren(type, false);
         public Component[] GetComponentsInChildren(Type type, bool includeInactive)
         {
             var l = new List<Component>();
@@ -131,15 +107,6 @@ namespace UnityEngine
             foreach (var go in Subtree(includeInactive)) l.AddRange(go.GetComponents<T>());
             return l.ToArray();
         }
-        public Component GetComponentInParent(Type type)
-        {
-            for (var t = m_transform; t != null; t = t.m_parent)
-            {
-                if (!t.m_gameObject.activeInHierarchy) continue;
-                var c = t.m_gameObject.GetComponent(type); if (c != null) return c;
-            }
-            return null;
-        }
         public T GetComponentInParent<T>()
         {
             for (var t = m_transform; t != null; t = t.m_parent)
@@ -149,39 +116,12 @@ namespace UnityEngine
             }
             return default(T);
         }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var l = new List<T>();
-            for (var t = m_transform; t != null; t = t.m_parent)
-            {
-                if (!includeInactive && !t.m_gameObject.activeInHierarchy) continue;
-                l.AddRange(t.m_gameObject.GetComponents<T>());
-            }
-            return l.ToArray();
-        }
 
         // ---- messages ----
         public void SendMessage(string methodName) => Engine.SendMessage(this, methodName, null, false, SendMessageOptions.RequireReceiver);
         public void SendMessage(string methodName, object value) => Engine.SendMessage(this, methodName, value, true, SendMessageOptions.RequireReceiver);
         public void SendMessage(string methodName, SendMessageOptions options) => Engine.SendMessage(this, methodName, null, false, options);
         public void SendMessage(string methodName, object value, SendMessageOptions options) => Engine.SendMessage(this, methodName, value, true, options);
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool any = false;
-            for (var t = m_transform; t != null; t = t.m_parent)
-                any |= Engine.SendMessage(t.m_gameObject, methodName, value, value != null, SendMessageOptions.DontRequireReceiver);
-            if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-        public void BroadcastMessage(string methodName) => BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void BroadcastMessage(string methodName, object parameter) => BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
-        public void BroadcastMessage(string methodName, SendMessageOptions options) => BroadcastMessage(methodName, null, options);
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-        {
-            bool any = false;
-            foreach (var go in new List<GameObject>(Subtree(false)))
-                any |= Engine.SendMessage(go, methodName, parameter, parameter != null, SendMessageOptions.DontRequireReceiver);
-            if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-        }
 
         // ---- static finds ----
         public static GameObject Find(string name) => Engine.FindGameObject(name);
@@ -196,6 +136,5 @@ namespace UnityEngine
             foreach (var go in Engine.LiveObjects()) if (go.m_tag == tag && go.activeInHierarchy) return go;
             return null;
         }
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
     }
 }
