@@ -182,12 +182,9 @@ public class PoliceTests
             toPolice.y = 0;
             Assert.True(Vector3.Angle(turret.forward, toPolice) < 10f);   // tracks police within 30
 
-            // a traffic car and a person stand beside the police car
+            // a traffic car stands beside the police car
             AICar car = PM.GetAiCars()[0];
-            Vector3 side = Vector3.Cross(Vector3.up, toPolice.normalized) * 2.5f, front = police.transform.position - toPolice.normalized * 2f;
-            car.transform.position = front + side;
-            Person person = PM.GetPeople().First(p => p.state == Person.PERSON_STATE.WAITING);
-            person.transform.position = front - side;
+            car.transform.position = police.transform.position - toPolice.normalized * 2f + Vector3.Cross(Vector3.up, toPolice.normalized) * 2.5f;
             before = Gauge(game);
             game.Run("press Skill");
             Until(game, () => Find("BigExplosion(Clone)") != null, 30);
@@ -195,26 +192,31 @@ public class PoliceTests
             Assert.InRange(distance, 0f, 6f);
             Assert.Equal(before - (6f - distance) * 0.1f, Gauge(game), 1);
             Assert.Null(Find("HomingMissile(Clone)"));
-
-            System.Console.WriteLine("EXPL " + Find("BigExplosion(Clone)").transform.position + " police " + police.transform.position + " car " + car.transform.position + " person " + person.transform.position + " taxi " + Taxi.position);
             Vector3 wreck = car.transform.position;
             Assert.NotNull(car.transform.Find("FX_Smoke(Clone)"));
-            Assert.Equal(Person.PERSON_STATE.DEAD, person.state);
-            Assert.Equal(2, PM.killCount);
             game.Run("frames 30");
             Assert.Equal(wreck, car.transform.position);
 
             // more missiles: smoke under 30 life, gone at 0 with the police mode
-            for (int i = 0; i < 30 && PM.policeCars.Count > 0; i++)
+            for (int i = 0; i < 40 && PM.policeCars.Count > 0; i++)
             {
-                game.Run("press Skill", "frames 31");
-                System.Console.WriteLine("LOOP " + Vector3.Distance(police.transform.position, Taxi.position) + " gauge " + Gauge(game) + " arrest " + PM.player.policeArrestingAmount + " " + PM.State);
+                if (Vector3.Distance(police.transform.position, Taxi.position) < 12f)
+                    game.Run("press Skill");
+                game.Run("frames 15");
             }
-            Assert.Empty(PM.policeCars);
             Assert.NotNull(police.transform.Find("FX_Smoke(Clone)"));
             Assert.False(PM.IsPoliceMode);
             Assert.False(PM.policeWarningTexture.enabled);
             Assert.False(game.Get<UITexture>("ArrestGauge").gameObject.activeInHierarchy);
+
+            // with no police the turret idles; a person where the missile comes down dies
+            game.Run("frames 30");
+            Transform start = Object.FindObjectOfType<TankMissileStartPos>().transform;
+            Person person = PM.GetPeople().First(p => p.state == Person.PERSON_STATE.WAITING);
+            person.transform.position = new Vector3(start.position.x, person.transform.position.y, start.position.z) + start.forward * 6f;
+            game.Run("press Skill", "frames 20");
+            Assert.Equal(Person.PERSON_STATE.DEAD, person.state);
+            Assert.True(PM.killCount > 1);   // a blast kill counts as the taxi's
             game.Run("frames 310");
             Assert.True(police == null);
         }

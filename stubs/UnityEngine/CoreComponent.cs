@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine's Component, Behaviour and MonoBehaviour (life cycle state, coroutines).
 using System.Collections;
 
-
 namespace UnityEngine
 {
     public class Component : Object

@@ -20,7 +20,7 @@ namespace UnityEngine
         /// <summary>Exceptions thrown by scripts that the engine caught and logged, as Unity does.</summary>
         public static List<Exception> Errors = new List<Exception>();
 
-        internal static double s_time, s_fixedTime, s_unscaledTime, s_levelLoadTime;
+        internal static double s_time, s_fixedTime;
         internal static string s_pendingLoad;
         static List<KeyCode> s_queuedKeys = new List<KeyCode>();
         internal static HashSet<KeyCode> s_keysDown = new HashSet<KeyCode>();
@@ -53,7 +53,6 @@ namespace UnityEngine
                 if (!go.m_destroyed && go.transform.m_parent == null && !go.m_dontDestroy) Engine.DestroyNow(go);
             Engine.Compact();
             CurrentScene = name;
-            s_levelLoadTime = s_time;
             BeginSceneBuild();
             try { SceneBuilder?.Invoke(name); }
             finally { EndSceneBuild(); }
@@ -73,7 +72,6 @@ namespace UnityEngine
             Time.s_frameCount++;
             Time.s_deltaTime = Time.timeScale / 60f;
             s_time += Time.s_deltaTime;
-            s_unscaledTime += 1.0 / 60.0;
 
             // keys for this frame
             s_keysDown = new HashSet<KeyCode>(s_queuedKeys);
@@ -170,8 +168,8 @@ namespace UnityEngine
             s_queuedClicks.Clear(); s_activeClicks.Clear();
             GuiLabels.Clear(); GuiButtons.Clear();
             s_pendingLoad = null;
-            s_time = s_fixedTime = s_unscaledTime = s_levelLoadTime = 0;
-            Time.s_frameCount = 0; Time.s_deltaTime = 0; Time.timeScale = 1f; Time.fixedDeltaTime = 0.02f; Time.maximumDeltaTime = 1f / 3f;
+            s_time = s_fixedTime = 0;
+            Time.s_frameCount = 0; Time.s_deltaTime = 0; Time.timeScale = 1f; Time.fixedDeltaTime = 0.02f;
             QualitySettings.s_level = 0;
             Resources.ClearCache();
             LayerMask.ClearCache();

@@ -60,12 +60,6 @@ namespace UnityEngine
             foreach (var c in m_components) if (c is T t && !c.m_destroyed) return t;
             return default(T);
         }
-        public Component[] GetComponents(Type type)
-        {
-            var l = new List<Component>();
-            foreach (var c in m_components) if (type.IsInstanceOfType(c) && !c.m_destroyed) l.Add(c);
-            return l.ToArray();
-        }
         public T[] GetComponents<T>()
         {
             var l = new List<T>();
@@ -83,22 +77,11 @@ namespace UnityEngine
                 yield return go;
             }
         }
-        public Component GetComponentInChildren(Type type, bool includeInactive)
-        {
-            foreach (var go in Subtree(includeInactive)) { var c = go.GetComponent(type); if (c != null) return c; }
-            return null;
-        }
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive)
         {
             foreach (var go in Subtree(includeInactive)) { var c = go.GetComponent<T>(); if (c != null) return c; }
             return default(T);
-        }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive)
-        {
-            var l = new List<Component>();
-            foreach (var go in Subtree(includeInactive)) l.AddRange(go.GetComponents(type));
-            return l.ToArray();
         }
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive)
@@ -130,11 +113,6 @@ namespace UnityEngine
             var l = new List<GameObject>();
             foreach (var go in Engine.LiveObjects()) if (go.m_tag == tag && go.activeInHierarchy) l.Add(go);
             return l.ToArray();
-        }
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            foreach (var go in Engine.LiveObjects()) if (go.m_tag == tag && go.activeInHierarchy) return go;
-            return null;
         }
     }
 }

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine's Input, KeyCode, LayerMask and GUI (IMGUI labels and buttons driven by the host).
 using System.Collections.Generic;
-
 using System.IO;
 
 namespace UnityEngine
@@ -13,7 +12,6 @@ namespace UnityEngine
     public static class Input
     {
         public static bool GetKeyDown(KeyCode key) => EngineHost.s_keysDown.Contains(key);
-        public static bool GetKey(KeyCode key) => EngineHost.s_keysDown.Contains(key);
     }
 
     public struct LayerMask
@@ -54,12 +52,6 @@ namespace UnityEngine
             return -1;
         }
         public static string LayerToName(int layer) => Layers().TryGetValue(layer, out var n) ? n : "";
-        public static int GetMask(params string[] layerNames)
-        {
-            int m = 0;
-            foreach (var n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; }
-            return m;
-        }
     }
 
     public static class GUI

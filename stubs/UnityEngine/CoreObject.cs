@@ -42,8 +42,6 @@ namespace UnityEngine
         public static Object Instantiate(Object original) => Engine.Instantiate(original, null);
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
             => Engine.Instantiate(original, go => { go.transform.position = position; go.transform.rotation = rotation; });
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-            => Engine.Instantiate(original, go => go.transform.SetParent(parent, instantiateInWorldSpace));
         public static T Instantiate<T>(T original) where T : Object => (T)Engine.Instantiate(original, null);
 
         // ---- Destroy ----
@@ -53,7 +51,6 @@ namespace UnityEngine
             if (IsNull(obj)) return;
             Engine.ScheduleDestroy(obj, t);
         }
-        public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) Engine.DestroyNow(obj); }
 
         public static void DontDestroyOnLoad(Object target)
         {

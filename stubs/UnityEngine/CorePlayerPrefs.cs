@@ -74,15 +74,12 @@ namespace UnityEngine
         public static int GetInt(string key) => GetInt(key, 0);
         public static int GetInt(string key, int defaultValue)
             => key != null && Values().TryGetValue(key, out var v) && v.kind == 'i' && int.TryParse(v.value, NumberStyles.Integer, CultureInfo.InvariantCulture, out int r) ? r : defaultValue;
-        public static float GetFloat(string key) => GetFloat(key, 0f);
         public static float GetFloat(string key, float defaultValue)
             => key != null && Values().TryGetValue(key, out var v) && v.kind == 'f' && float.TryParse(v.value, NumberStyles.Float, CultureInfo.InvariantCulture, out float r) ? r : defaultValue;
-        public static string GetString(string key) => GetString(key, "");
         public static string GetString(string key, string defaultValue)
             => key != null && Values().TryGetValue(key, out var v) && v.kind == 's' ? v.value : defaultValue;
 
         public static bool HasKey(string key) => key != null && Values().ContainsKey(key);
-        public static void DeleteKey(string key) { if (key != null && Values().Remove(key)) Write(); }
         public static void DeleteAll() { Values().Clear(); Write(); }
         public static void Save() => Write();
     }

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Resources and TextAsset: loads src/Resources files (prefab JSON, png, ttf, txt/json) as templates and assets.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
@@ -11,19 +10,15 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         string m_text = "";
-        byte[] m_bytes;
-        public TextAsset() { }
-        public TextAsset(string text) { m_text = text ?? ""; }
-        internal TextAsset(byte[] bytes, string name) { m_bytes = bytes; m_text = System.Text.Encoding.UTF8.GetString(bytes); if (m_text.Length > 0 && m_text[0] == '\uFEFF') m_text = m_text.Substring(1); this.name = name; }
+        internal TextAsset(byte[] bytes, string name) { m_text = System.Text.Encoding.UTF8.GetString(bytes); if (m_text.Length > 0 && m_text[0] == '\uFEFF') m_text = m_text.Substring(1); this.name = name; }
         public string text => m_text;
-        public byte[] bytes => m_bytes ?? System.Text.Encoding.UTF8.GetBytes(m_text);
         public override string ToString() => m_text;
     }
 
     public static class Resources
     {
         static readonly Dictionary<string, Object> s_cache = new Dictionary<string, Object>();
-        static readonly string[] s_order = { ".prefab", ".png", ".jpg", ".ttf", ".otf", ".txt", ".json", ".bytes", ".csv", ".xml", ".asset" };
+        static readonly string[] s_order = { ".prefab", ".png", ".ttf", ".txt", ".json" };
 
         internal static void ClearCache() { s_cache.Clear(); }
 
@@ -52,20 +47,7 @@ namespace UnityEngine
             }
             return null;
         }
-        public static T[] LoadAll<T>(string path) where T : Object
-        {
-            var l = new List<T>();
-            string dir = Path.Combine(EngineHost.ResourcesPath ?? "", path.Trim('/'));
-            if (!Directory.Exists(dir)) return l.ToArray();
-            foreach (var f in Directory.GetFiles(dir))
-            {
-                if (f.EndsWith(".meta")) continue;
-                if (LoadFile(f, Path.GetFileNameWithoutExtension(f)) is T t) l.Add(t);
-            }
-            return l.ToArray();
-        }
         public static void UnloadUnusedAssets() { }
-        public static void UnloadAsset(Object o) { }
 
         static Object LoadFile(string file, string name)
         {
@@ -77,13 +59,11 @@ namespace UnityEngine
                 {
                     case ".prefab": o = PrefabLoader.Load(file, name); break;
                     case ".png":
-                    case ".jpg":
                         var tex = new Texture2D(2, 2);
                         tex.LoadImage(File.ReadAllBytes(file));
                         tex.name = name;
                         o = tex; break;
                     case ".ttf":
-                    case ".otf":
                         o = new Font(name); break;
                     case ".meta": return null;
                     default:
@@ -192,22 +172,10 @@ namespace UnityEngine
             if (t == typeof(float)) return v.GetSingle();
             if (t == typeof(double)) return v.GetDouble();
             if (t == typeof(long)) return (long)v.GetDouble();
-            if (t == typeof(short)) return (short)v.GetDouble();
-            if (t == typeof(byte)) return (byte)v.GetDouble();
-            if (t == typeof(uint)) return (uint)v.GetDouble();
             if (t == typeof(Vector3)) return new Vector3(F(v, 0), F(v, 1), F(v, 2));
-            if (t == typeof(Vector2)) return new Vector2(F(v, 0), F(v, 1));
             if (t == typeof(Quaternion))
                 return v.GetArrayLength() == 4 ? new Quaternion(F(v, 0), F(v, 1), F(v, 2), F(v, 3)) : Quaternion.Euler(F(v, 0), F(v, 1), F(v, 2));
             if (t == typeof(Color)) return new Color(F(v, 0), F(v, 1), F(v, 2), v.GetArrayLength() > 3 ? F(v, 3) : 1f);
-            if (t == typeof(Rect)) return new Rect(F(v, 0), F(v, 1), F(v, 2), F(v, 3));
-            if (t == typeof(LayerMask))
-            {
-                if (v.ValueKind == JsonValueKind.Number) return (LayerMask)(int)v.GetDouble();
-                if (v.ValueKind == JsonValueKind.String) return (LayerMask)LayerMask.GetMask(v.GetString());
-                var names = new List<string>(); foreach (var x in v.EnumerateArray()) names.Add(x.GetString());
-                return (LayerMask)LayerMask.GetMask(names.ToArray());
-            }
             if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
             {
                 var tr = self.transform.Find(v.GetString());
@@ -220,21 +188,6 @@ namespace UnityEngine
             }
             if (typeof(Object).IsAssignableFrom(t))
                 return v.ValueKind == JsonValueKind.String ? Resources.Load(v.GetString(), t) : null;
-            if (t.IsArray)
-            {
-                var et = t.GetElementType();
-                var arr = Array.CreateInstance(et, v.GetArrayLength());
-                int i = 0;
-                foreach (var x in v.EnumerateArray()) arr.SetValue(Convert(x, et, self, file), i++);
-                return arr;
-            }
-            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
-            {
-                var et = t.GetGenericArguments()[0];
-                var l = (IList)Activator.CreateInstance(t);
-                foreach (var x in v.EnumerateArray()) l.Add(Convert(x, et, self, file));
-                return l;
-            }
             return JsonSerializer.Deserialize(v.GetRawText(), t, new JsonSerializerOptions { IncludeFields = true });
         }
 

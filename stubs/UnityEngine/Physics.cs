@@ -18,7 +18,6 @@ namespace UnityEngine
     {
         public const int IgnoreRaycastLayer = 1 << 2;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = ~0;
 
         public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 
@@ -120,15 +119,6 @@ namespace UnityEngine
                     }
                 }
                 bt.position = bt.position + d;
-
-                Vector3 w = rb.angularVelocity;
-                if (!rb.freezeRotation && w.sqrMagnitude > 0f)
-                {
-                    float ang = w.magnitude * step * Mathf.Rad2Deg;
-                    bt.rotation = Quaternion.AngleAxis(ang, w.normalized) * bt.rotation;
-                    w *= Math.Max(0f, 1f - rb.angularDrag * step);
-                    rb.angularVelocity = w;
-                }
                 rb.velocity = v;
                 if (mine != null)
                     foreach (Entry o in mine) o.c.WorldBox(out o.min, out o.max);
@@ -187,15 +177,10 @@ namespace UnityEngine
                 msg = "OnCollisionEnter";
                 Vector3 lo = Vector3.Max(me.min, other.min), hi = Vector3.Min(me.max, other.max);
                 Vector3 point = (lo + hi) * 0.5f;
-                Vector3 normal = ((me.min + me.max) - (other.min + other.max)).normalized;
-                Vector3 vm = Alive(me.rb) ? me.rb.velocity : Vector3.zero;
-                Vector3 vo = Alive(other.rb) ? other.rb.velocity : Vector3.zero;
                 arg = new Collision
                 {
                     collider = other.c,
-                    rigidbody = Alive(other.rb) ? other.rb : null,
-                    relativeVelocity = vo - vm,
-                    contacts = new[] { new ContactPoint { point = point, normal = normal, thisCollider = other.c, otherCollider = me.c } },
+                    contacts = new[] { new ContactPoint { point = point } },
                 };
             }
             GameObject go = me.c.gameObject;
@@ -203,9 +188,6 @@ namespace UnityEngine
             if (Alive(me.rb) && !ReferenceEquals(me.rb.gameObject, go) && Alive(me.rb.gameObject))
                 me.rb.gameObject.SendMessage(msg, arg, SendMessageOptions.DontRequireReceiver);
         }
-
-        /// <summary>Forgets which pairs touch (tests; a new scene needs nothing: stale pairs drop out).</summary>
-        public static void ResetContacts() { touching = new HashSet<Pair>(); }
 
         // ---- queries: ray against the boxes of enabled, non-trigger colliders on the mask's layers ----
 
@@ -241,29 +223,17 @@ namespace UnityEngine
                 if (miss || axis < 0 || tmin > best) continue;
                 best = tmin;
                 found = true;
-                Vector3 normal = Vector3.zero;
-                normal[axis] = n[axis] > 0 ? -1f : 1f;
-                hit = new RaycastHit { point = origin + n * tmin, normal = normal, distance = tmin, collider = e.c };
+                hit = new RaycastHit { point = origin + n * tmin, collider = e.c };
             }
             return found;
         }
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            RaycastHit hit;
-            return Cast(origin, direction, maxDistance, layerMask, out hit);
-        }
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
             return Cast(origin, direction, maxDistance, layerMask, out hitInfo);
         }
 
-        public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers)
-        {
-            RaycastHit hit;
-            return Cast(start, end - start, (end - start).magnitude, layerMask, out hit);
-        }
 
         public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers)
         {

@@ -23,11 +23,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>World axis-aligned bounds (see BoxCollider).</summary>
-        public Bounds bounds
-        {
-            get { Vector3 mn, mx; WorldBox(out mn, out mx); return new Bounds((mn + mx) * 0.5f, mx - mn); }
-        }
 
         /// <summary>A plain Collider is a point at the transform's position.</summary>
         internal virtual void WorldBox(out Vector3 min, out Vector3 max)
