@@ -161,6 +161,15 @@ namespace TaxiHost
                             + (tex.fillAmount < 1f ? string.Format(" fill {0:0.00}", tex.fillAmount) : "") + "]" + alpha);
                 }
             }
+            // the 3D view during a run: the taxi and the police cars chasing it
+            Player taxi = UnityEngine.Object.FindObjectOfType<Player>();
+            if (taxi != null && PlayManager.Instance.gameUI.gameObject.activeInHierarchy)
+            {
+                Vector3 p = taxi.transform.position;
+                sb.AppendLine(string.Format("View: taxi at ({0:0.0}, {1:0.0}, {2:0.0}) heading {3:0} speed {4:0.0}", p.x, p.y, p.z, taxi.transform.eulerAngles.y, taxi.RealSpeed));
+                foreach (PoliceCar police in UnityEngine.Object.FindObjectsOfType<PoliceCar>())
+                    sb.AppendLine(string.Format("View: police car {0:0} away", Vector3.Distance(police.transform.position, p)));
+            }
             foreach (string label in EngineHost.GuiLabels)
                 sb.AppendLine("GUI: " + label.Replace("\n", "\\n"));
             if (NativeDialogs.Current != null)

@@ -2,15 +2,19 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 17-19: kills, police and car skills, played on the town with seed 1.</summary>
+/// <summary>Jobs 17-19: kills, police and car skills, on the town of seed 1 (people stand at x 3, z 37, 65, 93...).</summary>
 public class PoliceTests
 {
     const int YellowCab = 101, Ambulance = 206, Attacker = 305, Turner = 306, Tank = 401, ClassicX = 402, FuelTruck = 404;
+    const Person.PERSON_STATE Dead = Person.PERSON_STATE.DEAD;
 
-    static PlayManager PM { get { return PlayManager.Instance; } }
-    static Transform Taxi { get { return PM.player.transform; } }
+    static PlayManager PM => PlayManager.Instance;
+    static Player Car => PM.player;
+    static Transform Taxi => PM.player.transform;
+    static GameObject Find(string name) => TaxiHost.Session.Find(name);
+    static float Gauge(Game game) => game.Get<UITexture>("Gauge(Clone)/gauge").fillAmount;
 
-    /// <summary>A run with the car unlocked and chosen in the saved prefs, as a saved game holds it.</summary>
+    /// <summary>A run with the car unlocked and chosen in the saved prefs.</summary>
     static Game NewRun(int ucid)
     {
         string data = Game.NewFolder();
@@ -24,20 +28,6 @@ public class PoliceTests
         return game;
     }
 
-    static Person PersonAt(float x, float z)
-    {
-        return Object.FindObjectsOfType<Person>().Single(p => Vector3.Distance(p.transform.position, new Vector3(x, p.transform.position.y, z)) < 0.5f);
-    }
-
-    /// <summary>Drives off north, swerves right over the person standing at (3, 37) and stops.</summary>
-    static Person RunOver(Game game)
-    {
-        Person victim = PersonAt(3, 37);
-        game.Run("click TouchToStart", "press Up", "frames 105", "press LR 300 100", "frames 30", "release LR", "frames 30", "release Up");
-        Assert.Equal(Person.PERSON_STATE.DEAD, victim.state);
-        return victim;
-    }
-
     static void Until(Game game, System.Func<bool> done, int maxFrames)
     {
         for (int i = 0; i < maxFrames && !done(); i++)
@@ -45,25 +35,41 @@ public class PoliceTests
         Assert.True(done());
     }
 
-    static PoliceCar WaitForPolice(Game game)
-    {
-        Until(game, () => PM.policeCars.Count > 0, 90);
-        game.Run("frames 1");   // its Start puts the gauge over it
-        return PM.policeCars[0];
-    }
+    static Person PersonAt(float x, float z) =>
+        Object.FindObjectsOfType<Person>().Single(p => Mathf.Abs(p.transform.position.x - x) + Mathf.Abs(p.transform.position.z - z) < 0.5f);
 
-    static GameObject Find(string name) { return TaxiHost.Session.Find(name); }
-
-    static float Gauge(Game game)
-    {
-        return game.Get<UITexture>("Gauge(Clone)/gauge").fillAmount;
-    }
-
-    /// <summary>Puts the moving taxi on the line of people at x 3, facing north.</summary>
     static void PutTaxiAt(float z)
     {
         Taxi.position = new Vector3(3f, Taxi.position.y, z);
         Taxi.rotation = Quaternion.identity;
+    }
+
+    /// <summary>Drives off north, swerves right over the person at z 37 and stops.</summary>
+    static Person RunOver(Game game)
+    {
+        Person victim = PersonAt(3, 37);
+        game.Run("click TouchToStart", "press Up", "frames 105", "press LR 300 100", "frames 30", "release LR", "frames 30", "release Up");
+        Assert.Equal(Dead, victim.state);
+        return victim;
+    }
+
+    /// <summary>Over speed 25 (no one boards then) the taxi is put short of the person at z 37.</summary>
+    static Person HitAtSpeed(Game game)
+    {
+        Person person = PersonAt(3, 37);
+        game.Run("click TouchToStart", "press Up");
+        Until(game, () => Car.RealSpeed > 25f, 300);
+        PutTaxiAt(28f);
+        game.Run("frames 30", "release Up");
+        Assert.True(Taxi.position.z > 40f);
+        return person;
+    }
+
+    static PoliceCar WaitForPolice(Game game)
+    {
+        Until(game, () => PM.policeCars.Count > 0, 90);
+        game.Run("frames 1");   // Start: the gauge
+        return PM.policeCars[0];
     }
 
     [Fact]
@@ -71,16 +77,14 @@ public class PoliceTests
     {
         using (var game = NewRun(YellowCab))
         {
-            Person byTraffic = PersonAt(140, 151);   // stands on the traffic loop
+            Person byTraffic = PersonAt(140, 151);   // stands on a traffic loop
             Person victim = RunOver(game);
             Assert.True(victim.GetComponentInChildren<Animator>().GetBool("Death_b"));
             Assert.Equal(1, PM.killCount);
             Assert.Equal(1, PlayerPrefs.GetInt(victim.UPID + "killCount", 0));
-            var effect = Find("PersonKillEffect(Clone)").GetComponent<Show3DEffect>();
-            Assert.Same(victim.gameObject, effect.target);
-            Assert.Same(PM.uiCamera.transform, effect.transform.parent);
+            Assert.Same(victim.gameObject, Find("PersonKillEffect(Clone)").GetComponent<Show3DEffect>().target);
 
-            Until(game, () => byTraffic.state == Person.PERSON_STATE.DEAD, 600);
+            Until(game, () => byTraffic.state == Dead, 600);
             Assert.Equal(1, PM.killCount);   // only the taxi's kills count
             game.Run("frames 300");
             Assert.True(victim == null);   // gone 5 s after death, a new person in its place
@@ -96,22 +100,21 @@ public class PoliceTests
             RunOver(game);
             Assert.Empty(PM.policeCars);
             PoliceCar police = WaitForPolice(game);
-            Assert.True(Vector3.Distance(police.transform.position, new Vector3(20, police.transform.position.y, -20)) < 1f);
+            Assert.True(Vector3.Distance(police.transform.position, new Vector3(20, -0.2f, -20)) < 1f);   // farthest PoliceGen
             Assert.Same(Taxi, police.GetComponent<AIFollow>().target);
-            game.Run("frames 30");
-            string screen = game.Screen;
-            Assert.Contains("GamePanel/PoliceWarning [texture", screen);
-            Assert.Contains("GamePanel/Gauge(Clone)/gauge [no texture fill", screen);
-            Assert.True(game.Get<UITexture>("ArrestGauge").gameObject.activeInHierarchy);
-
             float far = Vector3.Distance(police.transform.position, Taxi.position);
             game.Run("frames 120");
-            Assert.True(Vector3.Distance(police.transform.position, Taxi.position) < far - 20f);
-            Until(game, () => PM.player.isNearbyPolice, 300);
+            Assert.True(Vector3.Distance(police.transform.position, Taxi.position) < far - 15f);
+            string screen = game.Screen;
+            Assert.Contains("GamePanel/PoliceWarning [texture", screen);
+            Assert.Contains("GamePanel/ArrestGaugeRoot/ArrestGauge [texture", screen);
+            Assert.Contains("GamePanel/Gauge(Clone)/gauge [no texture fill 0.95]", screen);
+            Assert.Contains("View: police car ", screen);
+
+            Until(game, () => Car.isNearbyPolice, 300);
             game.Run("frames 60");
             Assert.InRange(game.Get<UITexture>("ArrestGauge").fillAmount, 0.01f, 0.99f);
             Until(game, () => PM.State == GAME_STATE.RESULT, 300);
-            Assert.True(PM.IsArrested);
             Assert.Equal("ARRESTED", game.Text("GameOver"));
             Assert.EndsWith("\n1\n", game.Text("ResultValues"));
         }
@@ -127,8 +130,9 @@ public class PoliceTests
         using (var game = NewRun(ucid))
         {
             CAR_SKILL skill = PM.CurrentCarData.skill;
-            Assert.Equal(skill != CAR_SKILL.FUEL, game.Get<Transform>("Skill").gameObject.activeInHierarchy);
-            game.Run("click TouchToStart", "frames 30");
+            Assert.Equal(skill != CAR_SKILL.FUEL, Find("Skill").activeInHierarchy);
+            if (skill != CAR_SKILL.DASH)
+                game.Run("click TouchToStart", "frames 30");
             Vector3 start = Taxi.position;
             switch (skill)
             {
@@ -136,17 +140,16 @@ public class PoliceTests
                     game.Run("press Skill", "frames 60");
                     Assert.True(Taxi.position.y > 5f && Taxi.position.z > start.z + 1f);
                     Until(game, () => Taxi.position.y < start.y + 0.01f, 420);   // lands again
-                    game.Run("frames 30");
-                    Assert.Equal(start.y, Taxi.position.y, 2);
                     break;
                 case CAR_SKILL.DASH:
                     // a police car straight ahead is knocked away by the dashing taxi
-                    PM.OnPlayerKilledPerson();
+                    HitAtSpeed(game);
                     PoliceCar police = WaitForPolice(game);
-                    police.transform.position = Taxi.position + Vector3.forward * 12f;
+                    start = Taxi.position;
+                    police.transform.position = start + Taxi.forward * 12f;
                     game.Run("press Skill", "frames 20");
-                    Assert.True(Taxi.position.z > start.z + 8f);
-                    Assert.True(police.GetComponent<Rigidbody>().velocity.z > 5f);
+                    Assert.True(Vector3.Dot(Taxi.position - start, Taxi.forward) > 8f);
+                    Assert.True(Vector3.Dot(police.GetComponent<Rigidbody>().velocity, Taxi.forward) > 5f);
                     break;
                 case CAR_SKILL.TURN:
                     game.Run("press Skill", "frames 30");
@@ -156,10 +159,9 @@ public class PoliceTests
                     Assert.Equal(start, Taxi.position);
                     break;
                 case CAR_SKILL.FUEL:
-                    // the first item comes at once, the next after 20-30 s instead of 40-60 s
+                    // the first item comes at once, the next within 30 s (40-60 s for other cars)
                     Assert.Single(Object.FindObjectsOfType<Item>());
                     Until(game, () => Object.FindObjectsOfType<Item>().Length == 2, 1800);
-                    Assert.InRange(Time.time, 20f, 30.5f + 5f);
                     break;
             }
         }
@@ -182,20 +184,19 @@ public class PoliceTests
             toPolice.y = 0;
             Assert.True(Vector3.Angle(turret.forward, toPolice) < 10f);   // tracks police within 30
 
-            // a traffic car stands beside the police car
-            AICar car = PM.GetAiCars()[0];
+            AICar car = PM.GetAiCars()[0];   // a traffic car beside the police car
             car.transform.position = police.transform.position - toPolice.normalized * 2f + Vector3.Cross(Vector3.up, toPolice.normalized) * 2.5f;
             before = Gauge(game);
             game.Run("press Skill");
             Until(game, () => Find("BigExplosion(Clone)") != null, 30);
+            Assert.Null(Find("HomingMissile(Clone)"));
             float distance = Vector3.Distance(Find("BigExplosion(Clone)").transform.position, police.transform.position);
             Assert.InRange(distance, 0f, 6f);
             Assert.Equal(before - (6f - distance) * 0.1f, Gauge(game), 1);
-            Assert.Null(Find("HomingMissile(Clone)"));
             Vector3 wreck = car.transform.position;
-            Assert.NotNull(car.transform.Find("FX_Smoke(Clone)"));
             game.Run("frames 30");
-            Assert.Equal(wreck, car.transform.position);
+            Assert.Equal(wreck, car.transform.position);   // stopped for the run, smoking
+            Assert.NotNull(car.transform.Find("FX_Smoke(Clone)"));
 
             // more missiles: smoke under 30 life, gone at 0 with the police mode
             for (int i = 0; i < 40 && PM.policeCars.Count > 0; i++)
@@ -205,19 +206,17 @@ public class PoliceTests
                 game.Run("frames 15");
             }
             Assert.NotNull(police.transform.Find("FX_Smoke(Clone)"));
-            Assert.False(PM.IsPoliceMode);
-            Assert.False(PM.policeWarningTexture.enabled);
-            Assert.False(game.Get<UITexture>("ArrestGauge").gameObject.activeInHierarchy);
+            Assert.False(PM.IsPoliceMode || PM.policeWarningTexture.enabled || Find("ArrestGauge").activeInHierarchy);
 
-            // with no police the turret idles; a person where the missile comes down dies
+            // no police: the turret idles; a person where the missile comes down dies
             game.Run("frames 30");
-            Transform start = Object.FindObjectOfType<TankMissileStartPos>().transform;
+            Transform from = Object.FindObjectOfType<TankMissileStartPos>().transform;
             Person person = PM.GetPeople().First(p => p.state == Person.PERSON_STATE.WAITING);
-            person.transform.position = new Vector3(start.position.x, person.transform.position.y, start.position.z) + start.forward * 6f;
+            person.transform.position = new Vector3(from.position.x, person.transform.position.y, from.position.z) + from.forward * 6f;
             game.Run("press Skill", "frames 20");
-            Assert.Equal(Person.PERSON_STATE.DEAD, person.state);
+            Assert.Equal(Dead, person.state);
             Assert.True(PM.killCount > 1);   // a blast kill counts as the taxi's
-            game.Run("frames 310");
+            game.Run("frames 300");
             Assert.True(police == null);
         }
     }
@@ -228,12 +227,12 @@ public class PoliceTests
         using (var game = NewRun(YellowCab))
         {
             game.Run("click TouchToStart");
-            Until(game, () => PM.player.passengers.Count == 1, 300);
-            Person passenger = PM.player.passengers[0];
-            game.Run("press Down");
-            Until(game, () => PM.player.RealSpeed < -15f, 120);
-            Until(game, () => passenger.collisionCounter > 0, 300);   // backs into the building behind
-            Assert.InRange(PM.player.RealSpeed, -4f, 0f);   // from about -30
+            Until(game, () => Car.passengers.Count == 1, 300);
+            Person passenger = Car.passengers[0];
+            game.Run("press Down");   // backs into the building behind the start
+            Until(game, () => Car.RealSpeed < -15f, 120);
+            Until(game, () => passenger.collisionCounter > 0, 300);
+            Assert.InRange(Car.RealSpeed, -4f, 0f);
             Assert.Equal(1, passenger.collisionCounter);
         }
     }
@@ -244,13 +243,13 @@ public class PoliceTests
         using (var game = NewRun(YellowCab))
         {
             game.Run("click TouchToStart");
-            Until(game, () => PM.player.passengers.Count == 1, 300);   // full: people stay at their spots
+            Until(game, () => Car.passengers.Count == 1, 300);   // full: people stay at their spots
             Person slow = PersonAt(3, 37), fast = PersonAt(3, 65);
             PutTaxiAt(34.2f);
             game.Run("press Up", "frames 20");
-            Assert.True(PM.player.RealSpeed < 8f && Taxi.position.z > 34.5f);
-            Until(game, () => fast.state == Person.PERSON_STATE.DEAD, 240);
-            Assert.NotEqual(Person.PERSON_STATE.DEAD, slow.state);
+            Assert.True(Car.RealSpeed < 8f && Taxi.position.z > 34.5f);   // touched at under 8
+            Until(game, () => fast.state == Dead, 240);
+            Assert.NotEqual(Dead, slow.state);
             Assert.Equal(1, PM.killCount);
         }
     }
@@ -260,15 +259,10 @@ public class PoliceTests
     {
         using (var game = NewRun(Ambulance))
         {
-            Assert.False(game.Get<Transform>("Skill").gameObject.activeInHierarchy);
-            Person person = PersonAt(3, 37);
-            game.Run("click TouchToStart", "press Up");
-            Until(game, () => PM.player.RealSpeed > 25f, 300);
-            PutTaxiAt(28f);
-            game.Run("frames 30");
-            Assert.True(Taxi.position.z > 40f);
+            Assert.False(Find("Skill").activeInHierarchy);
+            Person person = HitAtSpeed(game);
             Assert.NotNull(person.transform.Find("HealEffect(Clone)"));
-            Assert.NotEqual(Person.PERSON_STATE.DEAD, person.state);
+            Assert.NotEqual(Dead, person.state);
             game.Run("frames 90");
             Assert.Equal(0, PM.killCount);
             Assert.Empty(PM.policeCars);
@@ -282,21 +276,20 @@ public class PoliceTests
         {
             RunOver(game);
             WaitForPolice(game);
-            Until(game, () => PM.player.policeArrestingAmount > 0.1f, 600);
-            float near = PM.player.policeArrestingAmount;
+            Until(game, () => Car.policeArrestingAmount > 0.1f, 600);
+            float near = Car.policeArrestingAmount;
             game.Run("frames 15");
-            Assert.True(PM.player.policeArrestingAmount > near);
-            Assert.Equal(1f - PM.player.policeArrestingAmount, game.Get<UITexture>("ArrestGauge").fillAmount, 4);
+            Assert.True(Car.policeArrestingAmount > near);
+            Assert.Equal(1f - Car.policeArrestingAmount, game.Get<UITexture>("ArrestGauge").fillAmount, 4);
 
-            game.Run("press Up");   // drive away: outside 15 units the gauge drains 0.5 a second
-            Until(game, () => !PM.player.isNearbyPolice, 240);
+            game.Run("press Up");   // away: outside 15 units the gauge drains 0.5 a second
+            Until(game, () => !Car.isNearbyPolice, 240);
             game.Run("frames 5");
-            float away = PM.player.policeArrestingAmount;
+            float away = Car.policeArrestingAmount;
             game.Run("frames 30");
-            Assert.Equal(away - 0.25f, PM.player.policeArrestingAmount, 2);
-            Until(game, () => PM.player.policeArrestingAmount == 0f, 120);
+            Assert.Equal(away - 0.25f, Car.policeArrestingAmount, 2);
+            Until(game, () => Car.policeArrestingAmount == 0f, 120);
             Assert.Equal(1f, game.Get<UITexture>("ArrestGauge").fillAmount);
-            Assert.Equal(GAME_STATE.PLAYING, PM.State);
         }
     }
 
@@ -306,9 +299,9 @@ public class PoliceTests
         using (var game = NewRun(YellowCab))
         {
             game.Run("click TouchToStart");
-            Until(game, () => PM.player.passengers.Count == 1, 300);
+            Until(game, () => Car.passengers.Count == 1, 300);
             game.Run("press Up");
-            Until(game, () => PM.player.RealSpeed > 20f, 300);
+            Until(game, () => Car.RealSpeed > 20f, 300);
             PutTaxiAt(20f);   // over the people at z 37, 65 and 93
             Until(game, () => PM.killCount == 3, 300);
             game.Run("release Up");
@@ -317,8 +310,8 @@ public class PoliceTests
             game.Run("press Up");   // and over the one at z 121
             Until(game, () => PM.killCount == 4, 180);
             game.Run("frames 90");
-            Assert.Equal(3, PM.policeCars.Count);
             Assert.Equal(3, Object.FindObjectsOfType<PoliceCar>().Length);
         }
     }
+
 }

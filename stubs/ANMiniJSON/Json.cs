@@ -1,8 +1,5 @@
-// Stand-in for the ANMiniJSON plug-in's Json: JSON text to and from plain .NET objects.
-using System.Collections;
+// Stand-in for the ANMiniJSON plug-in's Json: JSON text to plain .NET objects.
 using System.Collections.Generic;
-using System.Globalization;
-using System.Text;
 using System.Text.Json;
 
 namespace ANMiniJSON
@@ -50,63 +47,6 @@ namespace ANMiniJSON
                 default:
                     return null;
             }
-        }
-
-        public static string Serialize(object obj)
-        {
-            StringBuilder sb = new StringBuilder();
-            Write(sb, obj);
-            return sb.ToString();
-        }
-
-        static void Write(StringBuilder sb, object value)
-        {
-            if (value == null) { sb.Append("null"); return; }
-            if (value is string s) { WriteString(sb, s); return; }
-            if (value is bool b) { sb.Append(b ? "true" : "false"); return; }
-            if (value is char c) { WriteString(sb, c.ToString()); return; }
-            if (value is IDictionary dict)
-            {
-                sb.Append('{');
-                bool first = true;
-                foreach (DictionaryEntry entry in dict)
-                {
-                    if (!first) sb.Append(',');
-                    first = false;
-                    WriteString(sb, entry.Key.ToString());
-                    sb.Append(':');
-                    Write(sb, entry.Value);
-                }
-                sb.Append('}');
-                return;
-            }
-            if (value is IEnumerable items)
-            {
-                sb.Append('[');
-                bool first = true;
-                foreach (object item in items)
-                {
-                    if (!first) sb.Append(',');
-                    first = false;
-                    Write(sb, item);
-                }
-                sb.Append(']');
-                return;
-            }
-            if (value is float f) { sb.Append(f.ToString("R", CultureInfo.InvariantCulture)); return; }
-            if (value is double d) { sb.Append(d.ToString("R", CultureInfo.InvariantCulture)); return; }
-            if (value is sbyte || value is byte || value is short || value is ushort || value is int
-                || value is uint || value is long || value is ulong || value is decimal)
-            {
-                sb.Append(System.Convert.ToString(value, CultureInfo.InvariantCulture));
-                return;
-            }
-            WriteString(sb, value.ToString());
-        }
-
-        static void WriteString(StringBuilder sb, string s)
-        {
-            sb.Append(JsonSerializer.Serialize(s));
         }
     }
 }

@@ -10,7 +10,7 @@
 //
 // Routes (POST, application/x-www-form-urlencoded; every request has UserKey and AppKey):
 //   /Client/GetList.aspx                 -> "N|Name&AppKey&IconName&Introduce&Reward|..." or "0|"
-//   /Client/GameStart.aspx               -> same list; records UserKey as started
+//   /Client/GameStart.aspx               -> same list
 //   /Client/Click.aspx      DestAppKey   -> "1|<url of that ad>" (click recorded for UserKey) or "0|"
 //   /Client/RewardCheck.aspx RewardClear -> "1|<reward total>" if UserKey has unrewarded clicks
 //                                           (RewardClear=1 marks them given), else "0|"

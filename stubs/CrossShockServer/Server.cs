@@ -16,14 +16,12 @@ namespace CrossShockServer
         readonly TcpListener listener;
         readonly string iconDir;
         readonly object gate = new object();
-        readonly HashSet<string> started = new HashSet<string>();
         readonly Dictionary<string, List<Ad>> unrewarded = new Dictionary<string, List<Ad>>();
         readonly List<int> rankings = new List<int>();
         public readonly List<Ad> Ads = new List<Ad>();
         public readonly List<string> Log = new List<string>();   // one line per request (also printed)
         public int Port { get { return ((IPEndPoint)listener.LocalEndpoint).Port; } }
         public int AdCount { get { return Ads.Count; } }
-        public bool HasStarted(string userKey) { lock (gate) { return started.Contains(userKey); } }
 
         /// <summary>Reads the ads, listens on 127.0.0.1:port (0 = any free port), serves on a background thread.</summary>
         public static Server Start(string adsFile, string iconDir, int port)
@@ -52,7 +50,6 @@ namespace CrossShockServer
         }
 
         public void Dispose() { try { listener.Stop(); } catch (Exception) { } }
-        public void Stop() { Dispose(); }
 
         void AcceptLoop()
         {
@@ -140,7 +137,7 @@ namespace CrossShockServer
             {
                 switch (page)
                 {
-                    case "gamestart.aspx": started.Add(user); return List();
+                    case "gamestart.aspx": return List();
                     case "getlist.aspx": return List();
                     case "click.aspx":
                         Ad ad = Ads.Find(a => a.AppKey == Field(form, "DestAppKey"));

@@ -36,9 +36,6 @@ namespace Facebook.Unity {
             return v == null ? null : v.ToString();
         }
 
-        static void Answer<T>(FacebookDelegate<T> callback, FacebookResult result) where T : class, IResult {
-            StubServices.Later(() => { if (callback != null) callback(result as T); });
-        }
 
         public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity = null) {
             StubServices.Later(() => {
@@ -139,7 +136,7 @@ namespace Facebook.Unity {
             string postId = (Str(me, "id") ?? "0") + "_" + (++postCount);
             EngineHost.Print("Facebook post: " + link + " \"" + linkName + "\" " + linkCaption + " - " + linkDescription + (picture != null ? " picture " + picture : ""));
             StubServices.Later(() => {
-                var result = new FacebookResult { PostId = postId, RawResult = new JsonObject { ["id"] = postId }.ToJsonString() };
+                var result = new FacebookResult { RawResult = new JsonObject { ["id"] = postId }.ToJsonString() };
                 if (callback != null) callback(result);
             });
         }

@@ -8,7 +8,7 @@ namespace Facebook.Unity {
 
     public delegate void FacebookDelegate<T>(T result) where T : IResult;
 
-    public enum HttpMethod { GET, POST, DELETE }
+    public enum HttpMethod { GET }
 
     public interface IResult {
         string Error { get; }
@@ -21,7 +21,6 @@ namespace Facebook.Unity {
     }
 
     public interface IShareResult : IResult {
-        string PostId { get; }
     }
 
     public interface ILoginResult : IResult {
@@ -33,6 +32,5 @@ namespace Facebook.Unity {
         public bool Cancelled { get; set; }
         public string RawResult { get; set; }
         public Texture2D Texture { get; set; }
-        public string PostId { get; set; }
     }
 }

@@ -6,32 +6,26 @@ using System.Linq;
 
 public enum GPBoardTimeSpan { TODAY, WEEK, ALL_TIME }
 
-public enum GPCollectionType { GLOBAL, FRIENDS }
+public enum GPCollectionType { GLOBAL }
 
 public class GP_LeaderboardResult {
     public GP_LeaderboardResult(bool succeeded) { IsSucceeded = succeeded; }
     public bool IsSucceeded { get; private set; }
-    public bool IsFailed { get { return !IsSucceeded; } }
 }
 
 /// <summary>A games player as the leaderboards show it.</summary>
 public class GP_Player {
-    public GP_Player(string name) { this.name = name; playerId = name; }
+    public GP_Player(string name) { this.name = name; }
     public string name;
-    public string playerId;
 }
 
 public class GPScore {
     public int Rank;
     public long LongScore;
     public GP_Player Player;
-    public GPBoardTimeSpan TimeSpan;
-    public GPCollectionType Collection;
 }
 
 public class GPLeaderBoard {
-    public GPLeaderBoard(string id) { Id = id; }
-    public string Id { get; private set; }
     internal readonly Dictionary<(GPBoardTimeSpan, GPCollectionType), List<GPScore>> lists = new Dictionary<(GPBoardTimeSpan, GPCollectionType), List<GPScore>>();
 
     /// <summary>The rows last loaded for this span and collection (a new list each call; empty before a load).</summary>
@@ -58,7 +52,7 @@ public class GooglePlayManager : SA_Singleton<GooglePlayManager> {
     public GPLeaderBoard GetLeaderBoard(string leaderboardId) {
         GPLeaderBoard b;
         if (!boards.TryGetValue(leaderboardId, out b)) {
-            b = new GPLeaderBoard(leaderboardId);
+            b = new GPLeaderBoard();
             boards[leaderboardId] = b;
         }
         return b;
@@ -80,7 +74,7 @@ public class GooglePlayManager : SA_Singleton<GooglePlayManager> {
             .ToList();
         var result = new List<GPScore>();
         for (int i = 0; i < best.Count; i++)
-            result.Add(new GPScore { Rank = i + 1, LongScore = best[i].score, Player = new GP_Player(best[i].player), TimeSpan = span });
+            result.Add(new GPScore { Rank = i + 1, LongScore = best[i].score, Player = new GP_Player(best[i].player) });
         return result;
     }
 
@@ -92,7 +86,6 @@ public class GooglePlayManager : SA_Singleton<GooglePlayManager> {
             int start = me < 0 ? 0 : me - maxResults / 2;
             start = Math.Max(0, Math.Min(start, all.Count - count));
             List<GPScore> window = all.GetRange(start, count);
-            foreach (GPScore s in window) s.Collection = collection;
             GetLeaderBoard(leaderboardId).lists[(span, collection)] = window;
             if (ActionScoresListLoaded != null) ActionScoresListLoaded(new GP_LeaderboardResult(true));
         });

@@ -5,9 +5,6 @@ using System.Text;
 using UnityEngine;
 
 public class GP_Snapshot {
-    public string name;
-    public string description;
-    public long playedTime;
     public byte[] bytes;
     public string stringData {
         get { return bytes == null ? null : Encoding.UTF8.GetString(bytes); }
@@ -18,12 +15,10 @@ public class GP_SpanshotLoadResult {
     public GP_SpanshotLoadResult(GP_Snapshot snapshot) { Snapshot = snapshot; }
     public GP_Snapshot Snapshot { get; private set; }
     public bool isSuccess { get { return Snapshot != null; } }
-    public bool isFailure { get { return Snapshot == null; } }
 }
 
 /// <summary>A key-value record of the iOS cloud; only named by the game.</summary>
 public class iCloudData {
-    public iCloudData(string key, byte[] value) { this.key = key; bytesValue = value; }
     public string key;
     public byte[] bytesValue;
     public string stringValue {
@@ -50,7 +45,7 @@ public class GooglePlaySavedGamesManager : SA_Singleton<GooglePlaySavedGamesMana
             string path = SnapshotPath(name);
             GP_Snapshot snap = null;
             if (File.Exists(path))
-                snap = new GP_Snapshot { name = name, bytes = File.ReadAllBytes(path) };
+                snap = new GP_Snapshot { bytes = File.ReadAllBytes(path) };
             if (ActionGameSaveLoaded != null) ActionGameSaveLoaded(new GP_SpanshotLoadResult(snap));
         });
     }

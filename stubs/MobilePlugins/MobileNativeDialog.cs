@@ -57,7 +57,6 @@ public class MobileNativeRateUs {
 
     public string title;
     public string message;
-    public string appleId;
     public string url;
 
     public MobileNativeRateUs(string title, string message) {
@@ -65,7 +64,7 @@ public class MobileNativeRateUs {
         this.message = message;
     }
 
-    public void SetAppleId(string id) { appleId = id; }
+    public void SetAppleId(string id) { }
 
     public void SetAndroidAppUrl(string appUrl) { url = appUrl; }
 

@@ -21,7 +21,6 @@ public static class StubServices {
         GooglePlayManager.ResetState();
         GooglePlaySavedGamesManager.ResetState();
         UM_AdManager.ResetState();
-        GoogleMobileAd.ResetState();
         UM_InAppPurchaseManager.ResetState();
         NativeDialogs.ResetState();
         Facebook.Unity.FB.ResetState();

@@ -5,25 +5,17 @@ using UnityEngine;
 public static class UM_AdManager {
     public static event Action OnInterstitialClosed;
 
-    public static bool IsInited { get; private set; }
-    public static bool IsInterstitialReady { get; private set; }
-
     internal static void ResetState() {
         OnInterstitialClosed = null;
-        IsInited = false;
-        IsInterstitialReady = false;
     }
 
     public static void Init() {
-        IsInited = true;
     }
 
     public static void LoadInterstitialAd() {
-        IsInterstitialReady = true;
     }
 
     public static void ShowInterstitialAd() {
-        IsInterstitialReady = false;
         EngineHost.Print("Interstitial shown");
         StubServices.Later(() => {
             if (OnInterstitialClosed != null) OnInterstitialClosed();
@@ -32,13 +24,6 @@ public static class UM_AdManager {
 }
 
 public static class GoogleMobileAd {
-    public static bool IsInterstitialReady { get; private set; }
-
-    internal static void ResetState() {
-        IsInterstitialReady = false;
-    }
-
     public static void LoadInterstitialAd() {
-        IsInterstitialReady = true;
     }
 }

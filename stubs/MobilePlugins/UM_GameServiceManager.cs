@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 
-public enum UM_ConnectionState { UNDEFINED, CONNECTING, CONNECTED, DISCONNECTED }
+public enum UM_ConnectionState { UNDEFINED, CONNECTING, CONNECTED }
 
 /// <summary>One row of scores.json: a player's best score of a day on a leaderboard (Google Play id).</summary>
 public class StubScoreRow {

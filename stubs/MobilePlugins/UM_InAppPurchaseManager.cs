@@ -11,16 +11,11 @@ public class UM_BaseResult {
 public class UM_InAppPurchaseManager : SA_Singleton<UM_InAppPurchaseManager> {
     public static event Action<UM_BaseResult> OnPurchasesRestoreFinishedAction;
 
-    static bool inited;
-    public bool IsInited { get { return inited; } }
-
     internal static void ResetState() {
         OnPurchasesRestoreFinishedAction = null;
-        inited = false;
     }
 
     public void Init() {
-        inited = true;
     }
 
     public void RestorePurchases() {

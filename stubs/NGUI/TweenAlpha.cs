@@ -8,14 +8,6 @@ public class TweenAlpha : UITweener
 
     public float value
     {
-        get
-        {
-            UIWidget w = GetComponent<UIWidget>();
-            if (w != null) return w.alpha;
-            UIPanel p = GetComponent<UIPanel>();
-            if (p != null) return p.alpha;
-            return 1f;
-        }
         set
         {
             UIWidget w = GetComponent<UIWidget>();

@@ -9,8 +9,6 @@ public class UICenterOnChild : MonoBehaviour
 
     GameObject mCenteredObject;
 
-    public GameObject centeredObject { get { return mCenteredObject; } }
-
     // As in NGUI, the view centres itself when it starts and when it is shown again.
     void Start() { Recenter(); }
 

@@ -4,10 +4,4 @@ using UnityEngine;
 public class UIInput : MonoBehaviour
 {
     public UILabel label;
-
-    public string value
-    {
-        get { return label != null ? label.text : ""; }
-        set { if (label != null) label.text = value; }
-    }
 }

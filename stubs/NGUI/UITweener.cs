@@ -11,12 +11,6 @@ public abstract class UITweener : MonoBehaviour
     float mDelayLeft = 0f;
     bool mStarted = false;
 
-    /// <summary>Current position of the tween, 0 (from) to 1 (to).</summary>
-    public float tweenFactor
-    {
-        get { return mFactor; }
-        set { mFactor = Mathf.Clamp01(value); }
-    }
 
     /// <summary>The value at factor 0..1; subclasses apply it to their target.</summary>
     protected abstract void OnUpdate(float factor, bool isFinished);
@@ -35,9 +29,6 @@ public abstract class UITweener : MonoBehaviour
 
     public void PlayForward() { Play(true); }
 
-    public void PlayReverse() { Play(false); }
-
-    public void Play() { Play(true); }
 
     public void Play(bool forward)
     {

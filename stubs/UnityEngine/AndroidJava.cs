@@ -13,13 +13,12 @@ namespace UnityEngine
     /// android.provider.Settings$Secure.getString(resolver, "android_id") (a random 16-hex-digit id,
     /// made once and kept in EngineHost.DataPath/android_id). Anything else returns default values.
     /// </summary>
-    public class AndroidJavaObject : IDisposable
+    public class AndroidJavaObject
     {
         const string Intent = "android.content.Intent";
         static readonly Dictionary<string, string> intentStatics = new Dictionary<string, string>
         {
             { "ACTION_SEND", "android.intent.action.SEND" },
-            { "ACTION_VIEW", "android.intent.action.VIEW" },
             { "ACTION_CHOOSER", "android.intent.action.CHOOSER" },
             { "EXTRA_STREAM", "android.intent.extra.STREAM" },
             { "EXTRA_TEXT", "android.intent.extra.TEXT" },
@@ -61,8 +60,6 @@ namespace UnityEngine
                     case "setAction": action = args.Length > 0 ? args[0] as string : null; return this;
                     case "setType": type = args.Length > 0 ? args[0] as string : null; return this;
                     case "putExtra": if (args.Length > 1 && args[0] is string k) extras[k] = args[1]; return this;
-                    case "getAction": return action;
-                    case "getType": return type;
                 }
                 return null;
             }
@@ -72,7 +69,6 @@ namespace UnityEngine
                 if (m == "startActivity" && args.Length > 0 && args[0] is AndroidJavaObject i) { StartActivity(i); return null; }
                 return null;
             }
-            if (className == "android.net.Uri" && m == "toString") return uriText;
             return null;
         }
 
@@ -114,7 +110,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        public void CallStatic(string methodName, params object[] args) { InvokeStatic(methodName, args); }
 
         public T CallStatic<T>(string methodName, params object[] args) => As<T>(InvokeStatic(methodName, args));
 
@@ -160,8 +155,6 @@ namespace UnityEngine
                 return id;
             }
         }
-
-        public void Dispose() { }
     }
 
     public class AndroidJavaClass : AndroidJavaObject

@@ -1,20 +1,14 @@
-// Stand-in for UnityEngine's AudioClip: a named clip with its sample counts, no sound data.
-using System;
+// Stand-in for UnityEngine's AudioClip: a named clip, no sound data.
 
 namespace UnityEngine
 {
     public class AudioClip : UnityEngine.Object
     {
-        public int samples { get; private set; }
-        public int channels { get; private set; }
-        public int frequency { get; private set; }
-        public float length => frequency > 0 ? (float)samples / frequency : 0f;
-
         AudioClip() { }
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
-            return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+            return new AudioClip { name = name };
         }
     }
 }

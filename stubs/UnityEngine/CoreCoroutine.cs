@@ -27,7 +27,7 @@ namespace UnityEngine
         internal string m_methodName;
         internal readonly List<IEnumerator> m_stack = new List<IEnumerator>();
         internal bool m_done;
-        internal int m_kind;            // 0 next frame, 1 seconds, 2 end of frame, 3 custom, 4 other coroutine, 5 isDone poll
+        internal int m_kind;            // 0 next frame, 1 seconds, 2 end of frame, 3 custom, 4 other coroutine
         internal double m_until;
         internal object m_waitOn;
         internal int m_lastFrame = -1;

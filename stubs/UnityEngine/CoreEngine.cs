@@ -448,8 +448,6 @@ namespace UnityEngine
                     case IEnumerator nested:
                         co.m_stack.Add(nested); continue;
                     default:
-                        var p = y.GetType().GetProperty("isDone", BindingFlags.Instance | BindingFlags.Public);
-                        if (p != null && p.PropertyType == typeof(bool)) { co.m_kind = 5; co.m_waitOn = y; return; }
                         co.m_kind = 0; return;
                 }
             }
@@ -467,7 +465,6 @@ namespace UnityEngine
                 case 2: return false;
                 case 3: return !Safe(() => ((CustomYieldInstruction)co.m_waitOn).keepWaiting);
                 case 4: return ((Coroutine)co.m_waitOn).m_done;
-                case 5: return Safe(() => (bool)co.m_waitOn.GetType().GetProperty("isDone").GetValue(co.m_waitOn));
             }
             return true;
         }

@@ -4,9 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-
     public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
-
 
     public class Object
     {

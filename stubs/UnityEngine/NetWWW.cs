@@ -38,9 +38,7 @@ namespace UnityEngine
         Texture2D tex;
         Task task;
 
-        public string url { get; private set; }
         public bool isDone => done;
-        public float progress => done ? 1f : 0f;
 
         /// <summary>null on success; the failure or "CODE REASON" for a non-2xx answer.</summary>
         public string error => done ? err : null;
@@ -90,7 +88,6 @@ namespace UnityEngine
 
         void Start(string url, WWWForm form)
         {
-            this.url = url;
             if (url != null && url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
             {
                 string path = url.Substring("file://".Length);

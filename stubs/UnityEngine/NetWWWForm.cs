@@ -13,8 +13,6 @@ namespace UnityEngine
 
         public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
 
-        public Dictionary<string, string> headers =>
-            new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } };
 
         /// <summary>The encoded body: name=value pairs joined by &amp;.</summary>
         public byte[] data

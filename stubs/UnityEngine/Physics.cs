@@ -223,17 +223,15 @@ namespace UnityEngine
                 if (miss || axis < 0 || tmin > best) continue;
                 best = tmin;
                 found = true;
-                hit = new RaycastHit { point = origin + n * tmin, collider = e.c };
+                hit = new RaycastHit { point = origin + n * tmin };
             }
             return found;
         }
-
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
             return Cast(origin, direction, maxDistance, layerMask, out hitInfo);
         }
-
 
         public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers)
         {

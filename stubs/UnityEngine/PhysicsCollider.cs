@@ -23,7 +23,6 @@ namespace UnityEngine
             }
         }
 
-
         /// <summary>A plain Collider is a point at the transform's position.</summary>
         internal virtual void WorldBox(out Vector3 min, out Vector3 max)
         {

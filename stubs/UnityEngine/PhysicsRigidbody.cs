@@ -1,6 +1,4 @@
 // Stand-in for UnityEngine's Rigidbody: a plain body moved by Physics.Simulate (velocity, gravity, drag).
-using System;
-
 namespace UnityEngine
 {
     public class Rigidbody : Component
@@ -26,14 +24,12 @@ namespace UnityEngine
             set { vel = value; sleeping = false; }
         }
 
-
         /// <summary>Moves the transform at once (no interpolation); overlaps are found on the next step.</summary>
         public void MovePosition(Vector3 p) { transform.position = p; }
 
         public void MoveRotation(Quaternion r) { transform.rotation = r; }
 
         public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
-
 
         /// <summary>Force: force * fixedDeltaTime / mass; Acceleration: force * fixedDeltaTime;
         /// Impulse: force / mass. Kinematic bodies ignore forces.</summary>
@@ -50,7 +46,6 @@ namespace UnityEngine
             }
             sleeping = false;
         }
-
 
         /// <summary>Stops the body until a force or a new velocity.</summary>
         public void Sleep() { sleeping = true; vel = Vector3.zero; }

@@ -20,6 +20,5 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Vector3 point;
-        public Collider collider;
     }
 }

@@ -6,7 +6,6 @@ namespace UnityEngine
 {
     public class Animator : Behaviour
     {
-        public float speed = 1f;
         string state = "";
         Dictionary<string, object> pars;
         Animator parsOwner;   // Instantiate copies fields: a copy makes its own parameter table
@@ -28,9 +27,7 @@ namespace UnityEngine
         }
 
         public void Play(string stateName) { state = stateName; }
-        public void Play(string stateName, int layer, float normalizedTime = 0f) { state = stateName; }
         public void CrossFade(string stateName, float transitionDuration) { state = stateName; }
-        public void CrossFade(string stateName, float transitionDuration, int layer) { state = stateName; }
 
         T Get<T>(string name) => P.TryGetValue(name, out object v) && v is T t ? t : default(T);
 
@@ -38,9 +35,5 @@ namespace UnityEngine
         public float GetFloat(string name) => Get<float>(name);
         public void SetBool(string name, bool value) { P[name] = value; }
         public bool GetBool(string name) => Get<bool>(name);
-        public void SetInteger(string name, int value) { P[name] = value; }
-        public int GetInteger(string name) => Get<int>(name);
-        public void SetTrigger(string name) { P[name] = true; }
-        public void ResetTrigger(string name) { P.Remove(name); }
     }
 }

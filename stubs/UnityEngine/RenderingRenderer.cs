@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Renderer, MeshRenderer, SkinnedMeshRenderer, Material, Shader and Font: plain data, nothing is drawn.
+// Stand-in for UnityEngine's Renderer, MeshRenderer, Material, Shader and Font: plain data, nothing is drawn.
 using System;
 using System.Collections.Generic;
 
@@ -35,8 +35,8 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// `material` is this renderer's own copy of `sharedMaterial` (made on first use, also after the
-    /// renderer was copied by Instantiate), as in Unity; `sharedMaterial` may be shared.
+    /// `material` is this renderer's own copy of its material (made on first use, also after the
+    /// renderer was copied by Instantiate), as in Unity.
     /// </summary>
     public class Renderer : Component
     {
@@ -50,11 +50,6 @@ namespace UnityEngine
         /// <summary>Nothing is culled: visible while enabled in an active object.</summary>
         public bool isVisible => on && gameObject != null && gameObject.activeInHierarchy;
 
-        public Material sharedMaterial
-        {
-            get => shared;
-            set { shared = value; own = null; }
-        }
 
         public Material material
         {
@@ -71,27 +66,12 @@ namespace UnityEngine
             }
             set { shared = value; own = value; ownOwner = this; }
         }
-
-        public Material[] sharedMaterials
-        {
-            get => shared != null ? new[] { shared } : new Material[0];
-            set => sharedMaterial = value != null && value.Length > 0 ? value[0] : null;
-        }
-
-        public Material[] materials
-        {
-            get => new[] { material };
-            set => material = value != null && value.Length > 0 ? value[0] : null;
-        }
     }
 
     public class MeshRenderer : Renderer { }
 
-    public class SkinnedMeshRenderer : Renderer { }
-
     public class Font : UnityEngine.Object
     {
-        public Font() { }
         public Font(string name) { this.name = name; }
     }
 }

@@ -17,7 +17,6 @@ namespace UnityEngine
     {
         Color[] px;
         bool alpha = true;
-        public TextureFormat format { get; private set; }
 
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 
@@ -31,9 +30,7 @@ namespace UnityEngine
 
         void SetFormat(TextureFormat f)
         {
-            format = f;
-            string n = f.ToString();
-            alpha = !(n == "RGB24" || n == "RGB565" || n == "DXT1" || n == "ETC_RGB4" || n == "ETC2_RGB");
+            alpha = f != TextureFormat.RGB24;
         }
 
         public override int width { get => w; set { } }
@@ -59,28 +56,6 @@ namespace UnityEngine
             px[y * w + x] = Store(c);
         }
 
-        public Color[] GetPixels() => (Color[])px.Clone();
-
-        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
-        {
-            var r = new Color[blockWidth * blockHeight];
-            for (int j = 0; j < blockHeight; j++)
-                for (int i = 0; i < blockWidth; i++) r[j * blockWidth + i] = GetPixel(x + i, y + j);
-            return r;
-        }
-
-        public void SetPixels(Color[] colors)
-        {
-            if (colors == null || colors.Length < px.Length) throw new ArgumentException("SetPixels: array size does not match the texture");
-            for (int i = 0; i < px.Length; i++) px[i] = Store(colors[i]);
-        }
-
-        public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
-        {
-            for (int j = 0; j < blockHeight; j++)
-                for (int i = 0; i < blockWidth; i++) SetPixel(x + i, y + j, colors[j * blockWidth + i]);
-        }
-
         /// <summary>Copies the rectangle of RenderTexture.active (black when none) to (destX, destY).</summary>
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true)
         {
@@ -95,14 +70,6 @@ namespace UnityEngine
         }
 
         public void Apply() { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { }
-
-        public bool Resize(int width, int height)
-        {
-            w = Math.Max(1, width); h = Math.Max(1, height);
-            px = new Color[w * h];
-            return true;
-        }
 
         /// <summary>A real PNG (RGBA, or RGB for formats without alpha).</summary>
         public byte[] EncodeToPNG()
@@ -153,26 +120,20 @@ namespace UnityEngine
             }
             return true;
         }
-
-        public bool LoadImage(byte[] data, bool markNonReadable) => LoadImage(data);
     }
 
     /// <summary>A target for Camera.Render; its pixels are kept here. `active` is what ReadPixels reads.</summary>
     public class RenderTexture : Texture
     {
         public static RenderTexture active;
-        public int depth;
         Color[] px;
 
         public RenderTexture(int width, int height, int depth)
         {
-            w = Math.Max(1, width); h = Math.Max(1, height); this.depth = depth;
+            w = Math.Max(1, width); h = Math.Max(1, height);
         }
 
         public bool Create() { if (px == null) px = new Color[w * h]; return true; }
-        public bool IsCreated() => px != null;
-        public void Release() { px = null; }
-        public void DiscardContents() { }
 
         internal void Fill(Color c)
         {

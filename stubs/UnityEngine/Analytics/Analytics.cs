@@ -6,11 +6,10 @@ using System.Text;
 
 namespace UnityEngine.Analytics
 {
-    public enum AnalyticsResult { Ok, NotInitialized, AnalyticsDisabled, TooManyItems, SizeLimitReached, TooManyRequests, InvalidData, UnsupportedPlatform }
+    public enum AnalyticsResult { Ok }
 
     public static class Analytics
     {
-        public static AnalyticsResult CustomEvent(string customEventName) => CustomEvent(customEventName, null);
 
         /// <summary>Prints "[Analytics] NAME" and, when given, " {key=value, ...}" in the data's order.</summary>
         public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
