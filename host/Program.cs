@@ -96,13 +96,15 @@ namespace TaxiHost
         }
 
         /// <summary>
-        /// A button reacts as NGUI lets it: only when it is active and its collider is enabled.
+        /// A button reacts as NGUI lets it: only when it is active, its collider is enabled and its own
+        /// widget, if it has one, is enabled.
         /// </summary>
         void Button(string name, string message, object arg)
         {
             GameObject button = Find(name);
             Collider collider = button == null ? null : button.GetComponent<Collider>();
-            if (button == null || !button.activeInHierarchy || collider == null || !collider.enabled)
+            UIWidget widget = button == null ? null : button.GetComponent<UIWidget>();
+            if (button == null || !button.activeInHierarchy || collider == null || !collider.enabled || (widget != null && !widget.enabled))
             {
                 Console.WriteLine("cannot press: " + name);
                 return;

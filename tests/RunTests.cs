@@ -98,7 +98,8 @@ public class RunTests
             Vector3 from = car.transform.position;
             game.Run("frames 60");
             Assert.Equal(from, car.transform.position);
-            game.Run("click TouchToStart", "frames 60");
+            game.Run("click TouchToStart", "frames 60", "click TouchToStart");
+            Assert.Single(EngineHost.Printed, l => l == "[Analytics] start_game");   // hidden: no second tap
             Assert.DoesNotContain("Touch to Start", game.Screen);
             Assert.InRange(Vector3.Distance(from, car.transform.position), 10f, 15.5f);
             Assert.Contains(Object.FindObjectsOfType<Person>(), p => p.GetComponentInChildren<Animator>().CurrentState == "Idle_Wave");
