@@ -125,6 +125,7 @@ public class PlayManager : MonoBehaviour
 
     bool isPoliceMode;
     public List<PoliceCar> policeCars;
+    int comingPoliceCars;
     public UITexture policeWarningTexture;
 
     bool isMissionSuccess;
@@ -1244,14 +1245,15 @@ public class PlayManager : MonoBehaviour
                 break;
         }
 
-        // The count covers only cars already spawned. Each kill under the cap schedules one more
-        // car a second later.
-        if (policeCars.Count >= MAX_POLICE_CAR)
+        // The count covers cars already spawned and those on their way. Each kill under the cap
+        // schedules one more car a second later.
+        if (policeCars.Count + comingPoliceCars >= MAX_POLICE_CAR)
         {
             return;
         }
 
         // user kill the person
+        comingPoliceCars++;
         StartCoroutine(IOnPlayerKilledPerson());
     }
 
@@ -1290,6 +1292,7 @@ public class PlayManager : MonoBehaviour
     IEnumerator IOnPlayerKilledPerson()
     {
         yield return new WaitForSeconds(1);
+        comingPoliceCars--;
 
         isPoliceMode = true;
         policeWarningTexture.enabled = true;

@@ -302,13 +302,11 @@ public class PoliceTests
             Until(game, () => Car.passengers.Count == 1, 300);
             game.Run("press Up");
             Until(game, () => Car.RealSpeed > 20f, 300);
-            PutTaxiAt(20f);   // over the people at z 37, 65 and 93
-            Until(game, () => PM.killCount == 3, 300);
-            game.Run("release Up");
-            Until(game, () => PM.policeCars.Count == 3, 120);
-            Assert.True(Taxi.position.z < 115f);
-            game.Run("press Up");   // and over the one at z 121
-            Until(game, () => PM.killCount == 4, 180);
+            PutTaxiAt(20f);
+            float z = 30f;   // four people close together on the road: four kills within the second
+            foreach (Person p in PM.GetPeople().Where(p => p.state == Person.PERSON_STATE.WAITING).Take(4))
+                p.transform.position = new Vector3(3f, p.transform.position.y, z += 3f);
+            Until(game, () => PM.killCount >= 4, 60);
             game.Run("frames 90");
             Assert.Equal(3, Object.FindObjectsOfType<PoliceCar>().Length);
         }
