@@ -142,14 +142,21 @@ public class PoliceTests
                     Until(game, () => Taxi.position.y < start.y + 0.01f, 420);   // lands again
                     break;
                 case CAR_SKILL.DASH:
-                    // a police car straight ahead is knocked away by the dashing taxi
+                    // a police car and a traffic car straight ahead are knocked away by the dashing taxi
                     HitAtSpeed(game);
                     PoliceCar police = WaitForPolice(game);
+                    AICar traffic = PM.GetAiCars()[0];
                     start = Taxi.position;
                     police.transform.position = start + Taxi.forward * 12f;
+                    traffic.transform.position = start + Taxi.forward * 7f - Taxi.right * 2f;   // drives east across
                     game.Run("press Skill", "frames 20");
                     Assert.True(Vector3.Dot(Taxi.position - start, Taxi.forward) > 8f);
                     Assert.True(Vector3.Dot(police.GetComponent<Rigidbody>().velocity, Taxi.forward) > 5f);
+                    Assert.True(Vector3.Dot(traffic.GetComponent<Rigidbody>().velocity, Taxi.forward) > 1f);
+                    game.Run("frames 240");   // friction: the taxi stands again
+                    start = Taxi.position;
+                    game.Run("frames 30");
+                    Assert.InRange(Vector3.Distance(start, Taxi.position), 0f, 0.001f);
                     break;
                 case CAR_SKILL.TURN:
                     game.Run("press Skill", "frames 30");
@@ -218,6 +225,9 @@ public class PoliceTests
             Assert.True(PM.killCount > 1);   // a blast kill counts as the taxi's
             game.Run("frames 300");
             Assert.True(police == null);
+            Vector3 stood = Taxi.position;   // the recoil died out by friction
+            game.Run("frames 30");
+            Assert.InRange(Vector3.Distance(stood, Taxi.position), 0f, 0.001f);
         }
     }
 

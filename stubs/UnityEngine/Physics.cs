@@ -8,7 +8,8 @@ namespace UnityEngine
     /// <summary>
     /// Each Simulate step: moves every awake, non-kinematic body of an active object by its velocity
     /// (gravity when useGravity, drag as v *= max(0, 1 - drag*step)); a body whose non-trigger box
-    /// would sink into a non-trigger box it was above rests on that box's top (downward speed zeroed);
+    /// would sink into a non-trigger box it was above rests on that box's top (downward speed zeroed)
+    /// and slides to a stop by friction (Unity's default material, 0.6 x g);
     /// then every pair of enabled colliders (at least one with an attachedRigidbody, not both of the
     /// same body) whose world boxes start to overlap or touch gets OnTriggerEnter (either is a trigger)
     /// or OnCollisionEnter, sent to each collider's object and to its rigidbody's object.
@@ -23,6 +24,7 @@ namespace UnityEngine
 
         const float TouchEps = 1e-3f;   // boxes this close count as touching (a resting contact)
         const float RestEps = 0.05f;    // a bottom this far into a top still counts as "was above"
+        const float Friction = 0.6f;    // the ground contact's friction coefficient
 
         sealed class Entry
         {
@@ -116,6 +118,8 @@ namespace UnityEngine
                     {
                         d.y += lift;
                         if (v.y < 0f) v.y = 0f;
+                        float slide = (float)Math.Sqrt(v.x * v.x + v.z * v.z), left = Math.Max(0f, slide - Friction * -gravity.y * step);
+                        if (slide > 0f) { v.x *= left / slide; v.z *= left / slide; }
                     }
                 }
                 bt.position = bt.position + d;
