@@ -83,8 +83,12 @@ public class OptionTests
     {
         using (var game = new Game())
         {
+            // with no account a share is an error and pays nothing
+            Options(game).Run("click FacebookShare", "frames 2");
+            Assert.False(game.Printed("Facebook post:"));
+            Assert.Equal("0 coin", game.Text("Coins"));
             FacebookAccount(game.Services);
-            Options(game).Run("click FacebookLogin", "frames 5");
+            game.Run("click FacebookLogin", "frames 5");
             Assert.Equal("Facebook\nLogout", game.Text("FacebookLogin/Label"));
             Assert.Equal(8, game.Get<UITexture>("FacebookLogin/icon2").mainTexture.width);
             Assert.Equal("+1000 coins", game.Text("DialogManager/Message"));

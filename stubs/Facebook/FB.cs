@@ -133,6 +133,10 @@ namespace Facebook.Unity {
 
         public static void FeedShare(string toId, Uri link, string linkName, string linkCaption, string linkDescription, Uri picture, string mediaSource, FacebookDelegate<IShareResult> callback) {
             JsonNode me = Account()?["me"];
+            if (me == null) {
+                StubServices.Later(() => { if (callback != null) callback(new FacebookResult { Error = "No Facebook account (" + AccountPath + " missing)" }); });
+                return;
+            }
             string postId = (Str(me, "id") ?? "0") + "_" + (++postCount);
             EngineHost.Print("Facebook post: " + link + " \"" + linkName + "\" " + linkCaption + " - " + linkDescription + (picture != null ? " picture " + picture : ""));
             StubServices.Later(() => {
