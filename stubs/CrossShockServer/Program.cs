@@ -14,7 +14,8 @@
 //   /Client/Click.aspx      DestAppKey   -> "1|<url of that ad>" (click recorded for UserKey) or "0|"
 //   /Client/RewardCheck.aspx RewardClear -> "1|<reward total>" if UserKey has unrewarded clicks
 //                                           (RewardClear=1 marks them given), else "0|"
-//   /Client/GameFeed.aspx   GameFeed     -> "1|ok"
+//   /Client/GameFeed.aspx   GameFeed     -> "N|<GameFeed>": the feed is kept for UserKey, N its feeds so far;
+//                                           "0|" without UserKey or GameFeed
 //   /Client/RankingFeed.aspx RankingFeed -> "1|<rank>" among the values received so far (1 = highest)
 using System;
 using System.IO;

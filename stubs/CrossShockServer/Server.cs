@@ -17,6 +17,7 @@ namespace CrossShockServer
         readonly string iconDir;
         readonly object gate = new object();
         readonly Dictionary<string, List<Ad>> unrewarded = new Dictionary<string, List<Ad>>();
+        readonly Dictionary<string, List<string>> feeds = new Dictionary<string, List<string>>();
         readonly List<int> rankings = new List<int>();
         public readonly List<Ad> Ads = new List<Ad>();
         public readonly List<string> Log = new List<string>();   // one line per request (also printed)
@@ -152,7 +153,12 @@ namespace CrossShockServer
                         foreach (Ad a in clicked) total += a.Reward;
                         if (Field(form, "RewardClear") == "1") clicked.Clear();
                         return "1|" + total;
-                    case "gamefeed.aspx": return "1|ok";
+                    case "gamefeed.aspx":
+                        string feed = Field(form, "GameFeed");
+                        if (user == "" || feed == "") return "0|";
+                        if (!feeds.ContainsKey(user)) feeds[user] = new List<string>();
+                        feeds[user].Add(feed);
+                        return feeds[user].Count + "|" + feed;
                     case "rankingfeed.aspx":
                         int value;
                         int.TryParse(Field(form, "RankingFeed"), out value);
