@@ -218,6 +218,11 @@ public class ShareTests
                 Assert.True(game.Printed("OpenURL: https://example.com/alpha"));
                 game.Run("pause", "resume", "frames 5");
                 Assert.EndsWith("RewardClear=1 -> 1|10", server.Log.Last());
+                game.Run("gui Click#1", "frames 5");
+                Assert.True(game.Printed("OpenURL: https://example.com/beta"));
+                const string Feed = "gui 게임정보\\nGameFeed('5 Level Up')";
+                game.Run(Feed, "frames 5", Feed, "frames 5");
+                Assert.Contains("GUI: Result>2|Level up 5", game.Screen);
                 game.Run("gui 종료", "frames 1");
                 Assert.True(EngineHost.QuitRequested);
             }, "Alpha Run|KA|a.png|Run far|10|https://example.com/alpha", "Beta|KB|b.png|Race|20|https://example.com/beta",

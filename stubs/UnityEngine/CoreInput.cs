@@ -66,8 +66,11 @@ namespace UnityEngine
             var clicks = EngineHost.s_activeClicks;
             for (int i = 0; i < clicks.Count; i++)
             {
+                // "TEXT#N" is the N-th (from 0) button with that text in this pass
                 var c = clicks[i];
-                if (c == text || c == text.Replace("\n", " ") || c == text.Replace("\n", "\\n"))
+                int n = 0, hash = c.LastIndexOf('#');
+                if (hash > 0 && int.TryParse(c.Substring(hash + 1), out n)) c = c.Substring(0, hash);
+                if ((c == text || c == text.Replace("\n", " ") || c == text.Replace("\n", "\\n")) && EngineHost.GuiButtons.FindAll(b => b == text).Count == n + 1)
                 {
                     clicks.RemoveAt(i);
                     return true;
