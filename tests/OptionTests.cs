@@ -49,7 +49,7 @@ public class OptionTests
             Assert.Equal("Graphic\nHigh", game.Text("Graphic/Label"));
             Assert.Equal(2, QualitySettings.GetQualityLevel());
             game.Run("click CreditButton");
-            Assert.Contains("OptionPanel/Credit/CreditText: Mr.Taxi", game.Screen);
+            Assert.Contains("OptionPanel/Credit/CreditText: " + SB.GET("title"), game.Screen);
             game.Run("click CreditExit");
             Assert.DoesNotContain("CreditText", game.Screen);
             game.Run("click SFX", "click Exit");

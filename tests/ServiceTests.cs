@@ -63,7 +63,7 @@ public class ServiceTests
             Assert.Equal("Get [FFFF00]" + Coins + "[-] coins", game.Text("DialogManager/Message"));
             Assert.Equal("Next Bonus\n5H 59M", game.Text("FreeCoin/Label"));
             Assert.False(game.Get<Collider>("FreeCoin").enabled);
-            Assert.True(game.Printed("Local notification 0 in 21600s: Mr.Taxi: Free coin is ready."));
+            Assert.True(game.Printed("Local notification 0 in 21600s: " + SB.GET("title") + ": Free coin is ready."));
         }
     }
 
@@ -166,7 +166,8 @@ public class ServiceTests
         }
     }
 
-    static string Snapshot(Game game) { return Path.Combine(game.Services, "snapshots", "MrTaxi_Saved_Data.txt"); }
+    /// <summary>The one snapshot that the game saved in the services folder.</summary>
+    static string Snapshot(string services) { return Directory.GetFiles(Path.Combine(services, "snapshots")).Single(); }
 
     [Fact]
     public void Job32_34_GameOverUploadsTheSnapshotASecondDeviceRestoresIt()
@@ -179,8 +180,8 @@ public class ServiceTests
             game.Town().Run("click FreeCoin");
             coins = Coins;
             GameOver(game);
-            Assert.True(game.Printed("Snapshot saved MrTaxi_Saved_Data"));
-            Assert.StartsWith("CurrentCoin#" + coins + "@BestScore#321@", File.ReadAllText(Snapshot(game)));
+            Assert.True(game.Printed("Snapshot saved " + Path.GetFileNameWithoutExtension(Snapshot(services))));
+            Assert.StartsWith("CurrentCoin#" + coins + "@BestScore#321@", File.ReadAllText(Snapshot(services)));
         }
         using (var game = new Game(services: services))
         {
@@ -189,7 +190,7 @@ public class ServiceTests
             Assert.Equal("Best 0", game.Text("MenuBest"));
             Assert.StartsWith("Restore Data | ", NativeDialogs.Current);
             game.Run("answer YES");
-            Assert.True(game.Printed("Notification: Mr.Taxi: Success Restoring"));
+            Assert.True(game.Printed("Notification: " + SB.GET("title") + ": Success Restoring"));
             game.Run("frames 240");
             Assert.Equal("Best 321", game.Text("MenuBest"));
             Assert.Equal(coins + " coin", game.Text("Coins"));
@@ -262,11 +263,18 @@ public class ServiceTests
     [Fact]
     public void RestoreIsAskedOnlyForAHigherCloudBestAndNoKeepsTheDevice()
     {
+        string services = Game.NewFolder();
+        using (new Game(services: services))
+        {
+            // the cloud profile, saved by the game
+            PlayerPrefs.SetInt("BestScore", 99);
+            PlayerPrefs.SetInt("CurrentCoin", 777);
+            PlayerPrefs.SetInt("car102", 1);
+            GameDataCloudManager.Instance.UpdateGameData2Cloud();
+        }
         foreach (int best in new[] { 100, 99, 98 })
-            using (var game = new Game())
+            using (var game = new Game(services: services))
             {
-                Directory.CreateDirectory(Path.GetDirectoryName(Snapshot(game)));
-                File.WriteAllText(Snapshot(game), "CurrentCoin#777@BestScore#99@car102#1");
                 PlayerPrefs.SetInt("BestScore", best);
                 game.Town();
                 Assert.Equal(best < 99, NativeDialogs.Current != null);
@@ -278,6 +286,7 @@ public class ServiceTests
                     Assert.Equal(0, PlayerPrefs.GetInt("car102", 0));
                 }
             }
+        Directory.Delete(services, true);
     }
 
     [Fact]

@@ -25,13 +25,14 @@ public class ShareTests
     {
         using (var game = Result(new Game()))
         {
+            string name = SB.GET("title");
             game.Run("click Share", "frames 60");
             Assert.Equal(1, Session.Find("CapturePosition").transform.childCount);
             Assert.Equal("BEST 0", game.Text("CaptureBest"));
             Assert.Equal(1024, game.Get<UITexture>("ResultTexture").mainTexture.width);
             string chooser = EngineHost.Printed.Single(l => l.StartsWith("[Android]"));
             Assert.StartsWith("[Android] Share chooser \"YO BRO! WANNA SHARE?\": action=android.intent.action.SEND type=image/jpeg stream=file://", chooser);
-            Assert.Contains(" text=Mr.Taxi subject=Mr.Taxi : I recorded 0 ride the Yellow Cab.", chooser);
+            Assert.Contains(" text=" + name + " subject=" + name + " : I recorded 0 ride the Yellow Cab.", chooser);
             string png = Regex.Match(chooser, "stream=file://(\\S+)").Groups[1].Value;
             Assert.Equal(game.Data, Path.GetDirectoryName(png));
             var image = new Texture2D(2, 2);
@@ -40,7 +41,7 @@ public class ShareTests
 
             game.Run("click ShareFacebook", "click ShareTwitter", "click ShareInstagram");
             foreach (string site in new[] { "Facebook", "Twitter", "Instagram" })
-                Assert.True(game.Printed("Share " + site + ": Mr.Taxi : I recorded 0 ride the Yellow Cab."), site);
+                Assert.True(game.Printed("Share " + site + ": " + name + " : I recorded 0 ride the Yellow Cab."), site);
             Assert.True(game.Printed("[image 1024x1024]"));
         }
     }
@@ -148,7 +149,7 @@ public class ShareTests
     {
         using (new Game())
         {
-            var ids = Enum.GetNames(typeof(CAR_CLASS)).Concat(PassengerDataManager.passengers.Select(p => p.name));
+            var ids = Enum.GetNames(typeof(CAR_CLASS)).Concat(PassengerDataManager.passengers.Select(p => p.name)).Append("title");
             foreach (string id in ids)
             {
                 string[] row = StringBag.stringBag.FirstOrDefault(r => r[0] == id);
@@ -159,14 +160,14 @@ public class ShareTests
             {
                 Locale.cc = CountryCode.KR;
                 StringBag.SetStringBag();
-                Assert.Equal("미스터택시", SB.GET("title"));
+                Assert.Equal("콤보", SB.GET("combo"));
             }
             finally
             {
                 Locale.cc = CountryCode.EN;
                 StringBag.SetStringBag();
             }
-            Assert.Equal("Mr.Taxi", SB.GET("title"));
+            Assert.Equal("Combo", SB.GET("combo"));
         }
     }
 
