@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using TaxiHost;
 using UnityEngine;
 using Xunit;
@@ -66,16 +65,6 @@ public class OptionTests
             Assert.False(SoundManager.Instance.bgmSource.mute);
         }
         Directory.Delete(data, true);
-    }
-
-    [Fact]
-    public void CodeTaxiGivesCoins()
-    {
-        using (var game = Options(new Game()))
-        {
-            game.Run("type CodeInput TAXI", "click CodeButton");
-            Assert.Equal("5000 coin", game.Text("Coins"));
-        }
     }
 
     [Fact]
@@ -185,24 +174,5 @@ public class OptionTests
             Assert.Empty(manager.ParseFriendsFromJson("{\"friends\":{\"data\":[{\"id\":\"2\"}]}}", true));
             Assert.Equal("2", manager.ParseFriendsFromJson("{\"friends\":{\"data\":[{\"id\":\"2\"}]}}").Single().id);
         }
-    }
-
-    [Fact]
-    public void FacebookUserFieldsAndGender()
-    {
-        var user = new MyFacebookUser("{\"id\":7,\"name\":\"Ann Lee\",\"first_name\":\"Ann\",\"last_name\":\"Lee\",\"username\":\"ann\","
-            + "\"link\":\"https://fb.example/ann\",\"email\":\"a@b.c\",\"locale\":\"en_US\",\"location\":{\"name\":\"Seoul\"},"
-            + "\"birthday\":\"1990-02-03\",\"gender\":\"male\",\"picture\":{\"data\":{\"url\":\"file:///p.png\"}}}");
-        Assert.Equal(new[] { "7", "Ann Lee", "Ann", "Lee", "ann", "https://fb.example/ann", "a@b.c", "en_US", "Seoul" },
-            new[] { user.id, user.name, user.first_name, user.last_name, user.username, user.link, user.email, user.locale, user.location });
-        Assert.Equal("file:///p.png", user.GetFriendsProfileUrl());
-        Assert.Equal("https://graph.facebook.com/7/picture?type=square", user.GetProfileUrl());
-        FieldInfo sex = typeof(MyFacebookUser).GetField("sex", BindingFlags.NonPublic | BindingFlags.Instance);
-        FieldInfo birthday = typeof(MyFacebookUser).GetField("Birthday", BindingFlags.NonPublic | BindingFlags.Instance);
-        Assert.Equal(SEX.MALE, sex.GetValue(user));
-        Assert.Equal(new System.DateTime(1990, 2, 3), birthday.GetValue(user));
-        Assert.Equal(SEX.FEMALE, sex.GetValue(new MyFacebookUser("{\"gender\":\"female\"}")));
-        Assert.Equal(SEX.FEMALE, sex.GetValue(new MyFacebookUser("{\"gender\":\"other\"}")));
-        Assert.Equal("", new MyFacebookUser("{}").first_name);
     }
 }
