@@ -157,8 +157,17 @@ public class RunTests
         using (var game = Started())
         {
             Person p = Deliver(game);
-            string[] earned = game.Text("Earned").Split('+');
-            int coin = Number(earned[1]), score = Number(earned[2]);
+            // Player.Arrive's fare for this trip (a Yellow Cab and a level-1 passenger add no bonus)
+            Vector3 to = p.destination.transform.position;
+            float trip = Vector3.Distance(p.boardingPos, At), off = Vector3.Distance(At, to);
+            float left = Vector3.Distance(p.boardingPos, to) * 0.12f - (Time.time - p.boardStartingTime);
+            bool met = p.wantType == PERSON_WANT_TYPE.TIME ? left > 5f : p.wantType == PERSON_WANT_TYPE.CORRENT_GETOFF ? off < 5f : p.collisionCounter == 0;
+            // coins: 1 per 20 units driven, x1.5 when the want is met
+            int coin = (int)((int)(trip / 20f) * (met ? 1.5f : 1f));
+            // score: trip/10 x time left x (2 - 0.0555 x distance off), at least 50, x0.12, then +5% a combo step
+            int score = (int)(Math.Max(50, (int)(trip * 0.1f * left * (2f - 0.0555f * off))) * 0.12f);
+            score += (int)(score * PM.Combo * 0.05f);
+            Assert.Equal("[FFFF00]+" + coin + " coin[-]\n+" + score + " score", game.Text("Earned"));
             Assert.StartsWith("Combo 1", game.Text("Combo"));
             game.Run("frames 300");
             Assert.Equal(coin + " coin", game.Text("GamePanel/Coin"));
