@@ -78,6 +78,12 @@ public class RunTests
                 game.Run("click TutorialNext");
             }
             Assert.False(Find("TutorialPanel").activeInHierarchy);
+            Assert.Equal("Touch to Start", game.Text("TouchToStart"));
+            Assert.Equal("MISSION: Take more than 1 passengers.", game.Text("Mission"));
+            Assert.Equal("100%", game.Text("FuelLabel"));
+            Assert.Equal("0 coin", game.Text("GamePanel/Coin"));
+            Assert.Equal(28, Object.FindObjectsOfType<Person>().Length);
+            Assert.InRange(Object.FindObjectsOfType<AICar>().Length, 10, 15);
             foreach (AICar car in Object.FindObjectsOfType<AICar>())
                 Assert.Contains(car.path.GetPathPoints(false), w => w == car.transform.position);
             var spots = PM.itemGenPositions.Select(s => s.transform.position);

@@ -25,19 +25,4 @@ public class StartTests
         }
         System.IO.Directory.Delete(data, true);
     }
-
-    [Fact]
-    public void PlayShowsTheHudWithPeopleAndTraffic()
-    {
-        using (var game = new Game().Town())
-        {
-            game.NewRun();
-            Assert.Equal("Touch to Start", game.Text("TouchToStart"));
-            Assert.Equal("MISSION: Take more than 1 passengers.", game.Text("Mission"));
-            Assert.Equal("100%", game.Text("FuelLabel"));
-            Assert.Equal("0 coin", game.Text("GamePanel/Coin"));
-            Assert.Equal(28, UnityEngine.Object.FindObjectsOfType<Person>().Length);
-            Assert.InRange(UnityEngine.Object.FindObjectsOfType<AICar>().Length, 10, 15);
-        }
-    }
 }
