@@ -41,7 +41,7 @@ public class MyFacebookUser
             id = Convert.ToString(JSON["id"]);
 
         if (JSON.Contains("birthday"))
-            Birthday = DateTime.Parse(Convert.ToString(JSON["birthday"]));
+            Birthday = DateTime.Parse(Convert.ToString(JSON["birthday"]), System.Globalization.CultureInfo.InvariantCulture);
 
         if (JSON.Contains("name"))
             name = Convert.ToString(JSON["name"]);

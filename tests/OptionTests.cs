@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using TaxiHost;
@@ -6,7 +7,7 @@ using Xunit;
 
 public class OptionTests
 {
-    /// <summary>facebook.json with "me" (an 8x8 photo) and three invitable friends (5x5, 6x6, 7x7 pictures).</summary>
+    /// <summary>facebook.json with "me" (an 8x8 photo) and three invitable friends (5x5, 6x6, 7x7 pictures, month-first birthdays).</summary>
     static void FacebookAccount(string services)
     {
         string Png(string name, int size)
@@ -17,7 +18,7 @@ public class OptionTests
         }
         Png("me", 8);
         string friends = string.Join(",", new[] { "Bo", "Cy", "Di" }.Select((n, i) =>
-            "{\"id\":\"" + (i + 2) + "\",\"first_name\":\"" + n + "\",\"picture\":{\"data\":{\"url\":\"" + Png(n, 5 + i) + "\"}}}"));
+            "{\"id\":\"" + (i + 2) + "\",\"first_name\":\"" + n + "\",\"birthday\":\"12/25/1990\",\"picture\":{\"data\":{\"url\":\"" + Png(n, 5 + i) + "\"}}}"));
         File.WriteAllText(Path.Combine(services, "facebook.json"),
             "{\"me\":{\"id\":\"1\",\"name\":\"Ann Lee\",\"first_name\":\"Ann\",\"picture\":\"me.png\"},\"friends\":[],\"invitable_friends\":[" + friends + "]}");
     }
@@ -70,6 +71,9 @@ public class OptionTests
     [Fact]
     public void FacebookLoginFriendLikeShareAndLogout()
     {
+        // a phone whose dates are day-first
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("en-GB");
         using (var game = new Game())
         {
             // with no account a share is an error and pays nothing
@@ -103,6 +107,7 @@ public class OptionTests
             game.Run("click FriendButton", "frames 5");
             Assert.Equal(name, game.Text("FacebookFriend/Name"));
         }
+        CultureInfo.CurrentCulture = culture;
     }
 
     [Fact]
