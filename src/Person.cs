@@ -232,7 +232,7 @@ public class Person : MonoBehaviour
 
 		transform.LookAt( destination.transform.position );
 		// Keeps only the yaw from LookAt so the person stays upright.
-		transform.rotation = Quaternion.Euler( transform.rotation.x, 0f, transform.rotation.z );
+		transform.rotation = Quaternion.Euler( 0f, transform.eulerAngles.y, 0f );
 
 		animator.SetBool( "Jump_b", true );
 
@@ -348,7 +348,7 @@ public class Person : MonoBehaviour
 		transform.position = new Vector3( transform.position.x, destination.transform.position.y, transform.position.z );
 
 		transform.LookAt( destination.transform.position );
-		transform.rotation = Quaternion.Euler( transform.rotation.x, 0f, transform.rotation.z );
+		transform.rotation = Quaternion.Euler( 0f, transform.eulerAngles.y, 0f );
 
 		animator.SetBool( "Jump_b", true );
 

@@ -176,6 +176,7 @@ public class RunTests
             score += (int)(score * PM.Combo * 0.05f);
             Assert.Equal("[FFFF00]+" + coin + " coin[-]\n+" + score + " score", game.Text("Earned"));
             Assert.StartsWith("Combo 1", game.Text("Combo"));
+            Assert.True(Vector3.Angle(p.transform.forward, to - p.transform.position) < 1f, "jumps out toward the destination");
             game.Run("frames 300");
             Assert.Equal(coin + " coin", game.Text("GamePanel/Coin"));
             Assert.Equal(score.ToString(), game.Text("Score"));
