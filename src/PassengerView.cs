@@ -18,7 +18,7 @@ public class PassengerView : MonoBehaviour {
 	void Awake() {
 		centerOn = GetComponentInChildren<UICenterOnChild>();
 		// The center callback is registered before the passengers are attached, but it ignores
-		// events until AttachPassengers finishes.
+		// events until AttachPassengers has built the grid.
 		centerOn.onCenter = OnCentered;
 	}
 
@@ -126,10 +126,9 @@ public class PassengerView : MonoBehaviour {
 		
 		parentObj.GetComponent<UIGrid>().Reposition();
 		CarShopContent[] csc = GetComponentsInChildren<CarShopContent>();
+		isInitialized = true;
 		// currentIndex is 0 on first entry, so the first passenger is centered.
 		centerOn.CenterOn(csc[currentIndex].transform);
-		
-		isInitialized = true;
 	}
 
 	public void OnClickOk() {

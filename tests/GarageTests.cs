@@ -80,7 +80,7 @@ public class GarageTests
             PlayerPrefs.SetInt("3Exp", 250);
             PlayerPrefs.SetInt("3earnedCoin", 1234);
             PlayerPrefs.SetInt("3killCount", 2);
-            game.Town().Run("click Passengers", "frames 2");
+            game.Town().Run("click Passengers");
 
             Assert.Equal(17, Find("PassengerGrid").GetComponentsInChildren<CarShopContent>().Length);
             Assert.True(Star(16, 1));
