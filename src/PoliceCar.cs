@@ -13,6 +13,7 @@ public class PoliceCar : Vehicle
     private UITexture gauge;
 
     private bool damaged;
+    private bool destroyed;
     private float life = 100f;
 
     public override void Start()
@@ -66,10 +67,12 @@ public class PoliceCar : Vehicle
     private void DecreaseLife(float amount)
     {
         this.life -= amount;
-        // Below zero only; a life of exactly 0 is not destroyed until the next hit or tick.
-        if (this.life < 0f)
+        // Below zero only; a life of exactly 0 is not destroyed until the next hit or tick. The car
+        // is destroyed once; later ticks and hits in the five seconds before it goes change nothing.
+        if (this.life < 0f && !this.destroyed)
         {
             this.life = 0f;
+            this.destroyed = true;
             Destroyed();
         }
         // Smoke spawns once below 30 life; the damaged flag stops repeats.
