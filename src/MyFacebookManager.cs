@@ -142,6 +142,12 @@ public class MyFacebookManager : MonoBehaviour
 
     void OnLogin(IResult result)
     {
+        // A cancelled or failed first login ends here, without asking for publish permissions.
+        if (IsValidFBResult(result) == false)
+        {
+            OnLogin2(result);
+            return;
+        }
         var perms = new List<string>() { "publish_actions" };
         FB.LogInWithPublishPermissions(perms, OnLogin2);
     }
@@ -158,10 +164,9 @@ public class MyFacebookManager : MonoBehaviour
     /// <param name="result">The result.</param>
     void ProfilePhotoCallback(IGraphResult result)
     {
-        if (string.IsNullOrEmpty(result.Error) == true && result.Texture != null)
-
-            if (profilePhotoCallback != null)
-                profilePhotoCallback(result.Texture);
+        // A failed request hands on null, as GetProfilePhoto does when logged out.
+        if (profilePhotoCallback != null)
+            profilePhotoCallback(string.IsNullOrEmpty(result.Error) == true ? result.Texture : null);
     }
 
     void OnInitComplete()
