@@ -6,6 +6,7 @@ public class TankMissile : MonoBehaviour {
 	public Vector3 direction;
 
 	private Rigidbody rigidBody;
+	private bool exploded;
 
 	// Use this for initialization
 	void Start () {
@@ -33,6 +34,10 @@ public class TankMissile : MonoBehaviour {
 
 	void Explosion()
 	{
+		// Destroy waits for the end of the frame, so a second trigger in the same step is ignored.
+		if(exploded) return;
+		exploded = true;
+
 		SoundManager.Instance.PlaySound("Explosion");
 
 		GameObject go = Instantiate(Resources.Load("Prefab/Effect/BigExplosion")) as GameObject;
