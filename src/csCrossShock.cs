@@ -159,7 +159,7 @@ public class csCrossShock : MonoBehaviour {
                     AdList.Add(new adItem(WebTexts[i]));   //추가*****
                     var SaveP = GetIconFilePath(AdList[AdList.Count() - 1].IconName);
                     if (SaveP == null || !System.IO.File.Exists(SaveP))          //해당 파일이 없으면,
-                        RevEventImage(i - 1, AdList[AdList.Count()-1].IconName);
+                        RevEventImage(AdList.Count() - 1, AdList[AdList.Count()-1].IconName);
                     else
                         AdList[AdList.Count() - 1].Texture = LoadTextureFile(SaveP);
                 }
@@ -228,6 +228,7 @@ public class csCrossShock : MonoBehaviour {
     {
         WWWForm _form = new WWWForm();
         BaseData(_form);
+        _form.AddField("FeedType", FeedType);
         _form.AddField("GameFeed", GameFeed);
         StartCoroutine(iLoadWebText((int)eWebText._GameFeed, BaseUrl + "GameFeed.aspx", _form));
     }
