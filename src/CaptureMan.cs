@@ -61,6 +61,8 @@ public class CaptureMan : MonoBehaviour {
 		screenShot.Apply();
 		
 		
+		// The last capture's background is freed before it is replaced.
+		Destroy(backgroundTexture.mainTexture);
 		backgroundTexture.mainTexture = screenShot;
 		
 		yield return new WaitForEndOfFrame();

@@ -39,6 +39,7 @@ public class FaceScreenShot : MonoBehaviour {
 			Destroy(rt);
 			
 			byte[] bytes = screenShot.EncodeToPNG();
+			Destroy(screenShot);
 			// WriteAllBytes throws if the screenshots folder under the data path does not exist.
 			string filename = Application.dataPath + "/screenshots/" + g.name + "_face.png";
 			System.IO.File.WriteAllBytes(filename, bytes);

@@ -648,6 +648,7 @@ public class PlayManager : MonoBehaviour
 
 
         // result ui setting
+        Destroy(resultCameraTexture.mainTexture);
         resultCameraTexture.mainTexture = null;
 
         // people
@@ -1047,9 +1048,12 @@ public class PlayManager : MonoBehaviour
 
         captureMan.Capture(currentCarData, score, (Texture2D capturedImage) =>
         {
-            // A failed capture keeps whatever texture was there before.
+            // A failed capture keeps whatever texture was there before; a new one frees it.
             if (capturedImage != null)
+            {
+                Destroy(resultCameraTexture.mainTexture);
                 resultCameraTexture.mainTexture = capturedImage;
+            }
             LoadingUI.Instance.EndLoading();
             ShareMyScore(SHARE_PLATFORM.COMMON);
         });
