@@ -31,7 +31,7 @@ public class ShareTests
             Assert.Equal("BEST 0", game.Text("CaptureBest"));
             Assert.Equal(1024, game.Get<UITexture>("ResultTexture").mainTexture.width);
             string chooser = EngineHost.Printed.Single(l => l.StartsWith("[Android]"));
-            Assert.StartsWith("[Android] Share chooser \"YO BRO! WANNA SHARE?\": action=android.intent.action.SEND type=image/jpeg stream=file://", chooser);
+            Assert.StartsWith("[Android] Share chooser \"YO BRO! WANNA SHARE?\": action=android.intent.action.SEND type=image/png stream=file://", chooser);
             Assert.Contains(" text=" + name + " subject=" + name + " : I recorded 0 ride the Yellow Cab.", chooser);
             string png = Regex.Match(chooser, "stream=file://(\\S+)").Groups[1].Value;
             Assert.Equal(game.Data, Path.GetDirectoryName(png));
