@@ -39,12 +39,12 @@ public class Arrow : MonoBehaviour {
 		targetPosition = PlayManager.Instance.player.passengers[0].destination.transform;
 		
 		Vector3 cameraForward = new Vector3(PlayManager.Instance.targetCamera.transform.forward.x, 0f, PlayManager.Instance.targetCamera.transform.forward.z);
-		Vector3 towardThePoliceCar = targetPosition.position - PlayManager.Instance.targetCamera.transform.position;
-		towardThePoliceCar = (new Vector3(towardThePoliceCar.x, 0f, towardThePoliceCar.z)).normalized;
-		float dotToPlayerCar = Vector3.Dot(PlayManager.Instance.targetCamera.transform.right, towardThePoliceCar);
+		Vector3 towardTheTarget = targetPosition.position - PlayManager.Instance.targetCamera.transform.position;
+		towardTheTarget = (new Vector3(towardTheTarget.x, 0f, towardTheTarget.z)).normalized;
+		float dotToTarget = Vector3.Dot(PlayManager.Instance.targetCamera.transform.right, towardTheTarget);
 		// Signed yaw from the flattened camera forward to the target. The dot with camera right
 		// picks the side, so a target to the right gives a positive angle.
-		float rot = ((dotToPlayerCar < 0f) ? -1f : 1f) * Vector3.Angle(cameraForward, towardThePoliceCar);
+		float rot = ((dotToTarget < 0f) ? -1f : 1f) * Vector3.Angle(cameraForward, towardTheTarget);
 		transform.localRotation = Quaternion.Euler(0f, rot, 0f);
 		
 		float distance = Vector3.Distance(PlayManager.Instance.player.transform.position, targetPosition.position);

@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class GameManager : MonoBehaviour
 {
-    #region singltone
+    #region singleton
     static GameManager instance;
     
     public static GameManager Instance

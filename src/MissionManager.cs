@@ -99,7 +99,7 @@ public class MissionManager : MonoBehaviour {
 	/// Returns genMission once the newbie flag is set, which is null until GenerateNewMission has
 	/// been called.
 	/// </summary>
-	public Mission GetcurrentMission() {
+	public Mission GetCurrentMission() {
 		Mission result = missionList[currentMissionIndex];
 
 		if( IsNewbieMissionComplete ) {
@@ -111,7 +111,7 @@ public class MissionManager : MonoBehaviour {
 
 	public string GetCurrentMissionText() {
 		string result = string.Empty;
-		Mission mission = GetcurrentMission();
+		Mission mission = GetCurrentMission();
 
 		if( mission.type == MISSION_TYPE.OVER_SCORE ) {
 			result = string.Format(SB.GET("mission_score"), mission.value.ToString());
@@ -142,7 +142,7 @@ public class MissionManager : MonoBehaviour {
 	}
 
 	public bool CheckMissionSuccess(int getScore, int getCoin, int getPassenger, int kill, int getOffPassenger, int combo, int eatFuelItem) {
-		// Must pick the mission the same way as GetcurrentMission, or the text shown and the rule
+		// Must pick the mission the same way as GetCurrentMission, or the text shown and the rule
 		// checked would disagree.
 		Mission mission = missionList[currentMissionIndex];
 

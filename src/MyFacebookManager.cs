@@ -145,13 +145,13 @@ public class MyFacebookManager : MonoBehaviour
         // A cancelled or failed first login ends here, without asking for publish permissions.
         if (IsValidFBResult(result) == false)
         {
-            OnLogin2(result);
+            OnLoginComplete(result);
             return;
         }
         var perms = new List<string>() { "publish_actions" };
-        FB.LogInWithPublishPermissions(perms, OnLogin2);
+        FB.LogInWithPublishPermissions(perms, OnLoginComplete);
     }
-    void OnLogin2(IResult result)
+    void OnLoginComplete(IResult result)
     {
         if (loginCallback != null)
             loginCallback(IsValidFBResult(result));

@@ -110,9 +110,9 @@ public class MyFacebookUser
     {
         profileCallback = callback;
 
-        WWWTextureLoader twc = WWWTextureLoader.Create();
-        twc.OnLoad += ProfileImageLoaded;
-        twc.LoadTexture(string.IsNullOrEmpty(picture) ? GetProfileUrl() : GetFriendsProfileUrl());
+        WWWTextureLoader loader = WWWTextureLoader.Create();
+        loader.OnLoad += ProfileImageLoaded;
+        loader.LoadTexture(string.IsNullOrEmpty(picture) ? GetProfileUrl() : GetFriendsProfileUrl());
     }
 
     /// <summary>

@@ -94,28 +94,28 @@ public class PassengerView : MonoBehaviour {
 		int index = 0;
 		
 		foreach(PassengerData passenger in PassengerDataManager.passengers) {
-			GameObject car = (GameObject)Instantiate(Resources.Load("Prefab/Person/"+passenger.model));
-			car.layer = LayerMask.NameToLayer("UI");
+			GameObject person = (GameObject)Instantiate(Resources.Load("Prefab/Person/"+passenger.model));
+			person.layer = LayerMask.NameToLayer("UI");
 			
-			GameObject carUI = (GameObject)Instantiate(Resources.Load("UI/passenger_ui_temp"));
-			carUI.GetComponent<CarShopContent>().carIndex = index;
-			carUI.transform.parent = parentObj.transform;
-			carUI.transform.localPosition = Vector3.zero;
-			carUI.transform.localScale = Vector3.one;
+			GameObject personUI = (GameObject)Instantiate(Resources.Load("UI/passenger_ui_temp"));
+			personUI.GetComponent<CarShopContent>().carIndex = index;
+			personUI.transform.parent = parentObj.transform;
+			personUI.transform.localPosition = Vector3.zero;
+			personUI.transform.localScale = Vector3.one;
 			
 			int level = MyPlayerPrefs.GetInt(passenger.UPID+"passengerLevel", 1);
 
-			carUI.transform.Find("stars").Find("star1").gameObject.SetActive(level >= 1);
-			carUI.transform.Find("stars").Find("star2").gameObject.SetActive(level >= 2);
-			carUI.transform.Find("stars").Find("star3").gameObject.SetActive(level >= 3);
-			carUI.transform.Find("stars").Find("star4").gameObject.SetActive(level >= 4);
-			carUI.transform.Find("stars").Find("star5").gameObject.SetActive(level >= 5);
+			personUI.transform.Find("stars").Find("star1").gameObject.SetActive(level >= 1);
+			personUI.transform.Find("stars").Find("star2").gameObject.SetActive(level >= 2);
+			personUI.transform.Find("stars").Find("star3").gameObject.SetActive(level >= 3);
+			personUI.transform.Find("stars").Find("star4").gameObject.SetActive(level >= 4);
+			personUI.transform.Find("stars").Find("star5").gameObject.SetActive(level >= 5);
 
-			car.transform.parent = carUI.transform.FindChild("position");
-			car.transform.localPosition = Vector3.zero;
-			car.transform.localRotation = Quaternion.Euler(0, 180, 0);
-			car.transform.localScale = Vector3.one;
-			Renderer[] renderers = car.GetComponentsInChildren<Renderer>();
+			person.transform.parent = personUI.transform.FindChild("position");
+			person.transform.localPosition = Vector3.zero;
+			person.transform.localRotation = Quaternion.Euler(0, 180, 0);
+			person.transform.localScale = Vector3.one;
+			Renderer[] renderers = person.GetComponentsInChildren<Renderer>();
 			foreach(Renderer r in renderers) {
 				// Switching to an unlit shader lets the models render the same inside the UI
 				// regardless of scene lighting.

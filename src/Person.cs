@@ -198,7 +198,7 @@ public class Person : MonoBehaviour
 		PlayManager.Instance.takePassengerCount ++;
 
 		// Only the over-passenger mission counts deliveries toward its goal.
-		if( MissionManager.Instance.GetcurrentMission().type == MISSION_TYPE.OVER_PASSENGER )
+		if( MissionManager.Instance.GetCurrentMission().type == MISSION_TYPE.OVER_PASSENGER )
 		{
 			PlayManager.Instance.SetIncreaseMissionCount( 1 );
 		}
@@ -323,7 +323,7 @@ public class Person : MonoBehaviour
 		PlayManager.Instance.lostPassengerCount ++;
 
 		// Losing a passenger fails the no-loss mission outright.
-		if( MissionManager.Instance.GetcurrentMission().type == MISSION_TYPE.DO_NOT_LOST_PASSENGER )
+		if( MissionManager.Instance.GetCurrentMission().type == MISSION_TYPE.DO_NOT_LOST_PASSENGER )
 		{
 			PlayManager.Instance.SetMissionFail();
 		}

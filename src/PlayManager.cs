@@ -151,16 +151,16 @@ public class PlayManager : MonoBehaviour
         propList = GameObject.FindObjectsOfType<Prop>();
 
         // person generate position is gameObject with tag Lamp
-        GameObject[] temp = GameObject.FindGameObjectsWithTag("Lamp");
+        GameObject[] lamps = GameObject.FindGameObjectsWithTag("Lamp");
         // Each lamp's pose is copied into a new empty object under _Scene, which must exist in the
         // scene.
-        personGenPositions = new GameObject[temp.Length];
-        for (int i = 0; i < temp.Length; i++)
+        personGenPositions = new GameObject[lamps.Length];
+        for (int i = 0; i < lamps.Length; i++)
         {
             personGenPositions[i] = new GameObject();
             personGenPositions[i].name = "PersonGenPosition" + i.ToString();
-            personGenPositions[i].transform.position = temp[i].transform.position;
-            personGenPositions[i].transform.rotation = temp[i].transform.rotation;
+            personGenPositions[i].transform.position = lamps[i].transform.position;
+            personGenPositions[i].transform.rotation = lamps[i].transform.rotation;
             personGenPositions[i].transform.localScale = Vector3.one;
             personGenPositions[i].transform.parent = GameObject.Find("_Scene").transform;
         }
@@ -392,8 +392,8 @@ public class PlayManager : MonoBehaviour
         BoxCollider trigger = newPersonModel.transform.FindChild("mesh_Base").gameObject.AddComponent<BoxCollider>();
         trigger.isTrigger = true;
 
-        PersonTriggerSender ptr = trigger.gameObject.AddComponent<PersonTriggerSender>();
-        ptr.Me = newPerson;
+        PersonTriggerSender sender = trigger.gameObject.AddComponent<PersonTriggerSender>();
+        sender.Me = newPerson;
 
         personList.Add(newPerson);
 
@@ -751,8 +751,8 @@ public class PlayManager : MonoBehaviour
 
         //result view
 
-        int BestScore = MyPlayerPrefs.GetInt("BestScore", 0);
-        if (score > BestScore)
+        int bestScore = MyPlayerPrefs.GetInt("BestScore", 0);
+        if (score > bestScore)
         {
             MyPlayerPrefs.SetInt("BestScore", score, true);
             newRecordObject.SetActive(true);
@@ -1141,8 +1141,8 @@ public class PlayManager : MonoBehaviour
     {
         // The time is saved with DateTime.Now.ToString() and read back with DateTime.Parse. Both
         // use the current culture's format.
-        string LASTTIMESTR = MyPlayerPrefs.GetString("LastFreeCoinTime", "1/1/2000 0:00:00 AM");
-        System.DateTime lastTime = System.DateTime.Parse(LASTTIMESTR);
+        string lastTimeStr = MyPlayerPrefs.GetString("LastFreeCoinTime", "1/1/2000 0:00:00 AM");
+        System.DateTime lastTime = System.DateTime.Parse(lastTimeStr);
 
         System.TimeSpan timeDiff = System.DateTime.Now - lastTime;
         Debug.Log(timeDiff);
@@ -1239,7 +1239,7 @@ public class PlayManager : MonoBehaviour
         killCount++;
 
 
-        switch (MissionManager.Instance.GetcurrentMission().type)
+        switch (MissionManager.Instance.GetCurrentMission().type)
         {
             case MISSION_TYPE.DO_NOT_KILL:
                 SetMissionFail();
@@ -1268,12 +1268,12 @@ public class PlayManager : MonoBehaviour
     public void SetMissionSuccess()
     {
         isMissionSuccess = true;
-        missionText.text = MissionManager.Instance.GetCurrentMissionText() + " (" + missionCounter + "/" + MissionManager.Instance.GetcurrentMission().value + ") " + SB.GET("SUCCESS");
+        missionText.text = MissionManager.Instance.GetCurrentMissionText() + " (" + missionCounter + "/" + MissionManager.Instance.GetCurrentMission().value + ") " + SB.GET("SUCCESS");
     }
 
     public void SetIncreaseMissionCount(int addCount)
     {
-        int targetCount = MissionManager.Instance.GetcurrentMission().value;
+        int targetCount = MissionManager.Instance.GetCurrentMission().value;
         missionCounter += addCount;
 
         // The count is clamped to the target. Once past it, the label is not updated and
@@ -1303,12 +1303,12 @@ public class PlayManager : MonoBehaviour
         policeArrestGauge.transform.parent.gameObject.SetActive(true);
         // generate police car at the point farthest from the player
 
-        GameObject[] policeGenPoss = GameObject.FindGameObjectsWithTag("PoliceGen");
+        GameObject[] policeGenPositions = GameObject.FindGameObjectsWithTag("PoliceGen");
         // This picks the PoliceGen point farthest from the player. With no PoliceGen objects, the
         // car spawns at the world origin.
         float maxDistance = 0;
         Vector3 maxPoint = Vector3.zero;
-        foreach (GameObject policeGenPos in policeGenPoss)
+        foreach (GameObject policeGenPos in policeGenPositions)
         {
             float distance = Vector3.Distance(policeGenPos.transform.position, player.transform.position);
             if (distance > maxDistance)
@@ -1396,9 +1396,9 @@ public class PlayManager : MonoBehaviour
         // GetComponents looks only at the root object of the showcase car. Renderers on child
         // objects keep their shaders.
         Renderer[] targetRenderers = newMainCarPlayerCar.GetComponents<Renderer>();
-        foreach (Renderer Renderer in targetRenderers)
+        foreach (Renderer r in targetRenderers)
         {
-            Renderer.material.shader = Shader.Find("Unlit/Texture");
+            r.material.shader = Shader.Find("Unlit/Texture");
         }
 
         currentCarData = newCarData;
@@ -1431,7 +1431,7 @@ public class PlayManager : MonoBehaviour
     {
         eatFuelItem++;
 
-        switch (MissionManager.Instance.GetcurrentMission().type)
+        switch (MissionManager.Instance.GetCurrentMission().type)
         {
             case MISSION_TYPE.OVER_EAT_FUEL:
                 SetIncreaseMissionCount(1);
@@ -1559,8 +1559,8 @@ public class PlayManager : MonoBehaviour
 
     public void SetFreeCoinButton()
     {
-        string LASTTIMESTR = MyPlayerPrefs.GetString("LastFreeCoinBonusTime", "1/1/2000 0:00:00 AM");
-        System.DateTime lastTime = System.DateTime.Parse(LASTTIMESTR);
+        string lastTimeStr = MyPlayerPrefs.GetString("LastFreeCoinBonusTime", "1/1/2000 0:00:00 AM");
+        System.DateTime lastTime = System.DateTime.Parse(lastTimeStr);
 
         System.TimeSpan coolTime = new System.TimeSpan(6, 0, 0);
         System.TimeSpan timeDiff = System.DateTime.Now - lastTime;

@@ -440,14 +440,14 @@ public class Player : Vehicle
 
         float distance = Vector3.Distance(p.boardingPos, this.transform.position);           // 운행거리
         // Base coin is 1 per 20 units travelled, e.g. 200 units gives 10.
-        int distancePointByDistance = (int)(distance * 0.05f);                              // 기본코인
+        int coin = (int)(distance * 0.05f);                              // 기본코인
         float distanceScoreByLeftTime = isBoardingPerson ? (20f - this.realPassengerLeftTime) : 0;        // 남은시간
-        float distanceScoreByDestinationDistance = Vector3.Distance(this.transform.position, p.destination.transform.position);      // 목적지까지 남은 거리
+        float distanceToDestination = Vector3.Distance(this.transform.position, p.destination.transform.position);      // 목적지까지 남은 거리
         // Score multiplies trip length by the remaining-time term and a closeness term 2 -
         // 0.0555*d that hits 0 at about 36 units from the drop-off and goes negative past it.
-        int distancePointByLeftTByArrivingDistance = (int)(distance * 0.1f * (20f - distanceScoreByLeftTime) * (-0.0555f * distanceScoreByDestinationDistance + 2f));
+        int score = (int)(distance * 0.1f * (20f - distanceScoreByLeftTime) * (-0.0555f * distanceToDestination + 2f));
         // Negative or small results floor at 50 before the 0.12 scale, so score is at least 6.
-        distancePointByLeftTByArrivingDistance = (int)(Mathf.Clamp(distancePointByLeftTByArrivingDistance, 50f, Mathf.Infinity) * 0.12f);
+        score = (int)(Mathf.Clamp(score, 50f, Mathf.Infinity) * 0.12f);
 
         bool wantTypeComplete = false;
         if (p.wantType == PERSON_WANT_TYPE.TIME)
@@ -456,7 +456,7 @@ public class Player : Vehicle
         }
         else if (p.wantType == PERSON_WANT_TYPE.CORRENT_GETOFF)
         {
-            wantTypeComplete = distanceScoreByDestinationDistance < 5f;
+            wantTypeComplete = distanceToDestination < 5f;
         }
         else if (p.wantType == PERSON_WANT_TYPE.DO_NOT_COLLISION)
         {
@@ -464,24 +464,24 @@ public class Player : Vehicle
         }
 
         if (wantTypeComplete)
-            distancePointByDistance = (int)(distancePointByDistance * 1.5f);
+            coin = (int)(coin * 1.5f);
 
         // Combo rises before the bonus so this delivery already counts toward it.
         PlayManager.Instance.IncreaseCombo();
-        distancePointByLeftTByArrivingDistance += (int)(distancePointByLeftTByArrivingDistance * PlayManager.Instance.Combo * 0.05f); // 콤보보너스
-        distancePointByDistance += (int)(distancePointByDistance * PlayManager.Instance.CurrentCarData.coinBonus);
-        distancePointByLeftTByArrivingDistance += (int)(distancePointByLeftTByArrivingDistance * PlayManager.Instance.CurrentCarData.scoreBonus);
+        score += (int)(score * PlayManager.Instance.Combo * 0.05f); // 콤보보너스
+        coin += (int)(coin * PlayManager.Instance.CurrentCarData.coinBonus);
+        score += (int)(score * PlayManager.Instance.CurrentCarData.scoreBonus);
         int passengerLevel = MyPlayerPrefs.GetInt(p.UPID + "passengerLevel", 1);
         // Level is 1-based and read straight into the table, so it must stay within bonusByLevel.
-        distancePointByLeftTByArrivingDistance += (int)(distancePointByLeftTByArrivingDistance * PassengerDataManager.bonusByLevel[passengerLevel - 1]);  // 승객레벨 보너스
+        score += (int)(score * PassengerDataManager.bonusByLevel[passengerLevel - 1]);  // 승객레벨 보너스
 
-        PassengerDataManager.AddExp(p.UPID, distancePointByLeftTByArrivingDistance);
+        PassengerDataManager.AddExp(p.UPID, score);
         
-        MyPlayerPrefs.SetInt(p.UPID + "earnedCoin", MyPlayerPrefs.GetInt(p.UPID + "earnedCoin", 0) + distancePointByDistance, true);
+        MyPlayerPrefs.SetInt(p.UPID + "earnedCoin", MyPlayerPrefs.GetInt(p.UPID + "earnedCoin", 0) + coin, true);
 
-        PlayManager.Instance.AddCoin(distancePointByDistance);
-        PlayManager.Instance.AddScore(distancePointByLeftTByArrivingDistance);
-        PlayManager.Instance.earnedLabel.ShowEffect(distancePointByDistance, distancePointByLeftTByArrivingDistance, wantTypeComplete);
+        PlayManager.Instance.AddCoin(coin);
+        PlayManager.Instance.AddScore(score);
+        PlayManager.Instance.earnedLabel.ShowEffect(coin, score, wantTypeComplete);
 
         // Gas stations drop 3 or 4 pickups (the int Range excludes 5); other stops drop one.
         int fuelItemCount = p.destination.name == "Gas_Station" ? Random.Range(3, 5) : 1;

@@ -39,9 +39,9 @@ public class csCrossShock : MonoBehaviour {
     /// <summary> 웹에서 문자열 POST 전송
     /// <para>ReturnIndex를 OnLoadWebText로 보냅니다</para>
     /// </summary>
-    public IEnumerator iLoadWebText(int ReturnIndex, string TextureUrl, WWWForm wform)
+    public IEnumerator iLoadWebText(int ReturnIndex, string TextUrl, WWWForm wform)
     {
-        WWW www = new WWW(TextureUrl, wform);
+        WWW www = new WWW(TextUrl, wform);
         yield return www;
         if (www.error == null) { OnLoadWebText(true, ReturnIndex, System.Text.Encoding.UTF8.GetString(www.bytes).Trim()); }
         else { OnLoadWebText(false, ReturnIndex, www.error); }
@@ -54,8 +54,8 @@ public class csCrossShock : MonoBehaviour {
     /// </summary>
     void GetAndroid_ID()
     {
-        AndroidJavaClass up = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        AndroidJavaObject currentActivity = up.GetStatic<AndroidJavaObject>("currentActivity");
+        AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
         AndroidJavaObject contentResolver = currentActivity.Call<AndroidJavaObject>("getContentResolver");
         AndroidJavaClass secure = new AndroidJavaClass("android.provider.Settings$Secure");
         UserKey = secure.CallStatic<string>("getString", contentResolver, "android_id");
@@ -90,7 +90,7 @@ public class csCrossShock : MonoBehaviour {
         int ListIndex = ReturnIndex - 10000;
         string ImageUrl;
         eWebText ResultValue=(eWebText)ReturnIndex;
-        Debug.Log(Sucess + "] OnLoadWebTexture:" + (eWebText)ReturnIndex);
+        Debug.Log(Sucess + "] OnLoadWebTexture:" + ResultValue);
 
         if (!Sucess)
         {
@@ -157,11 +157,11 @@ public class csCrossShock : MonoBehaviour {
                 {
                     if (WebTexts[i].Trim().Length < 5) { continue; }
                     AdList.Add(new adItem(WebTexts[i]));   //추가*****
-                    var SaveP = GetIconFilePath(AdList[AdList.Count() - 1].IconName);
-                    if (SaveP == null || !System.IO.File.Exists(SaveP))          //해당 파일이 없으면,
+                    var SavePath = GetIconFilePath(AdList[AdList.Count() - 1].IconName);
+                    if (SavePath == null || !System.IO.File.Exists(SavePath))          //해당 파일이 없으면,
                         RevEventImage(AdList.Count() - 1, AdList[AdList.Count()-1].IconName);
                     else
-                        AdList[AdList.Count() - 1].Texture = LoadTextureFile(SaveP);
+                        AdList[AdList.Count() - 1].Texture = LoadTextureFile(SavePath);
                 }
                 break;
             case eWebText._Click:	                                    //광고 살펴보기

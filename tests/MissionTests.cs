@@ -124,16 +124,16 @@ public class MissionTests
             Assert.True(Missions.IsNewbieMissionComplete);
 
             Missions.GenerateNewMission();
-            Mission before = Missions.GetcurrentMission();
+            Mission before = Missions.GetCurrentMission();
             game.NewRun();
-            Assert.NotSame(before, Missions.GetcurrentMission());
+            Assert.NotSame(before, Missions.GetCurrentMission());
             Assert.Equal(Missions.GetCurrentMissionText(), game.Text("Mission"));
 
             var seen = new System.Collections.Generic.HashSet<MISSION_TYPE>();
             for (int i = 0; i < 400; i++)
             {
                 Missions.GenerateNewMission();
-                Mission m = Missions.GetcurrentMission();
+                Mission m = Missions.GetCurrentMission();
                 seen.Add(m.type);
                 switch (m.type)
                 {
