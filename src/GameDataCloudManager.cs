@@ -20,7 +20,7 @@ public class GameDataCloudManager : MonoBehaviour
 			{
                 // Lazily creates a new GameObject to host the manager when none has been set, so
                 // the first access from any scene makes one.
-                instance = new GameObject("GameDataCloudManager").AddComponent<GameDataCloudManager>() as GameDataCloudManager;
+                instance = new GameObject("GameDataCloudManager").AddComponent<GameDataCloudManager>();
 			}
 					
 			return instance;
@@ -277,8 +277,7 @@ public class GameDataCloudManager : MonoBehaviour
         // A failed load is dropped silently; local data stays as it is.
         if(result.isSuccess)
         {
-            var dataStr = result.Snapshot.stringData;
-            CheckValidate(dataStr);
+            CheckValidate(result.Snapshot.stringData);
         }
     }
 
@@ -288,8 +287,7 @@ public class GameDataCloudManager : MonoBehaviour
 			return;
 		}
   
-        var dataStr = result.stringValue;
-        CheckValidate(dataStr);
+        CheckValidate(result.stringValue);
 	}
 
     /// <summary>
@@ -326,8 +324,7 @@ public class GameDataCloudManager : MonoBehaviour
     void OnOverwriteNewDataDialogComplete(MNDialogResult res) { 
         switch(res) {
             case MNDialogResult.YES:
-                var dataStr = validateTempString;
-                var dataArray = dataStr.Split(new char[]{'@'});
+                var dataArray = validateTempString.Split(new char[]{'@'});
                 foreach (var item in dataArray)
                 {
                     var key = item.Split(new char[]{'#'})[0];

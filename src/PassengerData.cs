@@ -50,8 +50,7 @@ public class PassengerDataManager {
 	/// The integer Range excludes the maximum, so every passenger is equally likely.
 	/// </summary>
 	public static PassengerData GetRandomPassengerData() {
-		int r = Random.Range(0, passengers.Length);
-		return passengers[r];
+		return passengers[Random.Range(0, passengers.Length)];
 	}
 
 	/// <summary>

@@ -696,7 +696,7 @@ public class PlayManager : MonoBehaviour
     {
         LoadingUI.Instance.StartLoading();
 
-        UM_GameServiceManager.Instance.SubmitScore("Highscore", (long)score);
+        UM_GameServiceManager.Instance.SubmitScore("Highscore", score);
 
         state = GAME_STATE.END;
 
@@ -739,9 +739,7 @@ public class PlayManager : MonoBehaviour
                                + killCount.ToString() + "\n";
 
         // analytics
-        string eventname = "game_result";
-
-        Analytics.CustomEvent(eventname, new Dictionary<string, object>
+        Analytics.CustomEvent("game_result", new Dictionary<string, object>
         {
             {"score", score},
             {"coin", getCoin},

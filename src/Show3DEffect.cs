@@ -14,7 +14,6 @@ public class Show3DEffect : MonoBehaviour {
 		// Maps the offset target point through gameCamera's screen space into myCamera's world,
 		// pinning the effect over it.
 		Vector2 vec = gameCamera.WorldToScreenPoint(target.transform.position + target.transform.right * offset.x + target.transform.up * offset.y + target.transform.forward * offset.z);
-		Vector3 pos = myCamera.ScreenToWorldPoint((Vector3)vec);
-		transform.position = pos;
+		transform.position = myCamera.ScreenToWorldPoint(vec);
 	}
 }
