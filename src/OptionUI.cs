@@ -83,8 +83,7 @@ public class OptionUI : MonoBehaviour {
 		if( MyFacebookManager.Instance.IsLoggedIn ) {
 			MyFacebookManager.Instance.Logout();
 			SetFacebookButton( false );
-			// Uses plain PlayerPrefs, not MyPlayerPrefs, so this value is stored separately from
-			// the bonus flags.
+			// Plain PlayerPrefs: the same store that MyPlayerPrefs wraps.
 			PlayerPrefs.SetInt("LastFacebookLogin", 0);
 		}
 		// 로그인 버튼
@@ -239,8 +238,8 @@ public class OptionUI : MonoBehaviour {
 
 		string code = codeLabel.text;
 
-		// The redeemed flag is read with PlayerPrefs but written with MyPlayerPrefs, so the two
-		// calls use different stores.
+		// The redeemed flag is read with PlayerPrefs and written with MyPlayerPrefs, which wraps
+		// the same store.
 		if( code == "TAXI" && PlayerPrefs.GetInt("CODE:TAXI", 0) == 0 ) {
 			MyPlayerPrefs.SetInt("CurrentCoin", MyPlayerPrefs.GetInt("CurrentCoin",0)+5000, true);
 			MyPlayerPrefs.SetInt("CODE:TAXI", 1, true);

@@ -76,7 +76,7 @@ public class PassengerView : MonoBehaviour {
 			// collider is disabled otherwise so the button cannot be tapped.
 			expBar.fillAmount = MyPlayerPrefs.GetInt(passenger.UPID+"Exp", 0)/PassengerDataManager.expCapByLevel[level-1];
 
-			Color readyColor = new Color(1f, 0.26666668f, 0);
+			Color readyColor = new Color(1f, 68f/255f, 0);
 			levelupButton.transform.Find("Texture").GetComponent<UITexture>().color = expBar.fillAmount >= 1 ? readyColor : Color.gray;
 			levelupButton.GetComponent<Collider>().enabled = expBar.fillAmount >= 1;
 			levelupButton.GetComponentInChildren<UILabel>().text = expBar.fillAmount < 1 ? SB.GET("Not_enough_EXP") : SB.GET("LevelUp")+"\n[FFFF00]"+((int)PassengerDataManager.levelUpCoinByLevel[level-1]).ToString()+" "+SB.GET("coin")+"[-]";
