@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 21 and 22: the car shop and the passengers screen, and the rules they rest on.</summary>
+/// <summary>The car shop and the passengers screen, and the rules they rest on.</summary>
 public class GarageTests
 {
     static GameObject Find(string name) { return TaxiHost.Session.Find(name); }
@@ -18,7 +18,7 @@ public class GarageTests
     }
 
     [Fact]
-    public void Job21_CarShopDrawsAndChoosesTheNextRunsCar()
+    public void CarShopDrawsAndChoosesTheNextRunsCar()
     {
         var game = new Game(seed: 3);
         using (game)
@@ -71,7 +71,7 @@ public class GarageTests
     }
 
     [Fact]
-    public void Job22_PassengersScreenLevelsUpWithFullExp()
+    public void PassengersScreenLevelsUpWithFullExp()
     {
         var game = new Game();
         using (game)

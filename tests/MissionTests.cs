@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 20: the missions of a run, its result and bonus, and the rules they rest on.</summary>
+/// <summary>The missions of a run, its result and bonus, and the rules they rest on.</summary>
 public class MissionTests
 {
     static MissionManager Missions { get { return MissionManager.Instance; } }
@@ -25,7 +25,7 @@ public class MissionTests
     }
 
     [Fact]
-    public void Job20_DeliveryReachesTheFirstMissionAndItsBonus()
+    public void DeliveryReachesTheFirstMissionAndItsBonus()
     {
         string data = Game.NewFolder();
         using (var game = new Game(data: data).Town().NewRun())

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 17-19: kills, police and car skills, on the town of seed 1 (people stand at x 3, z 37, 65, 93...).</summary>
+/// <summary>Kills, police and car skills, on the town of seed 1 (people stand at x 3, z 37, 65, 93...).</summary>
 public class PoliceTests
 {
     const int YellowCab = 101, Ambulance = 206, Attacker = 305, Turner = 306, Tank = 401, ClassicX = 402, FuelTruck = 404;

@@ -5,7 +5,7 @@ using Xunit;
 using Object = UnityEngine.Object;
 using State = Person.PERSON_STATE;
 
-/// <summary>Jobs 6 to 16: a run from Play to its result, and the rules they rest on.</summary>
+/// <summary>A run from Play to its result, and the rules they rest on.</summary>
 public class RunTests
 {
     static PlayManager PM { get { return PlayManager.Instance; } }
@@ -66,7 +66,7 @@ public class RunTests
     }
 
     [Fact]
-    public void Job06_FirstRunReadsTheTutorialAndPutsFuelOnItemSpots()
+    public void FirstRunReadsTheTutorialAndPutsFuelOnItemSpots()
     {
         using (var game = new Game().Town())
         {
@@ -96,7 +96,7 @@ public class RunTests
     }
 
     [Fact]
-    public void Job07_TouchToStartPlaysWavesAndDrivesTheTraffic()
+    public void TouchToStartPlaysWavesAndDrivesTheTraffic()
     {
         using (var game = new Game().Town().NewRun())
         {
@@ -113,7 +113,7 @@ public class RunTests
     }
 
     [Fact]
-    public void Job08_UpDownSteerWheelsAndTheCamera()
+    public void UpDownSteerWheelsAndTheCamera()
     {
         using (var game = Started())
         {
@@ -142,7 +142,7 @@ public class RunTests
     }
 
     [Fact]
-    public void Job09_APassengerNearTheStartBoards()
+    public void APassengerNearTheStartBoards()
     {
         using (var game = Started())
         {
@@ -159,7 +159,7 @@ public class RunTests
     }
 
     [Fact]
-    public void Job10_StoppingAtTheDestinationPaysAndDropsFuel()
+    public void StoppingAtTheDestinationPaysAndDropsFuel()
     {
         using (var game = Started())
         {
@@ -197,7 +197,7 @@ public class RunTests
     }
 
     [Fact]
-    public void Job11_ThePassengerLeavesWhenTheTimerRunsOut()
+    public void ThePassengerLeavesWhenTheTimerRunsOut()
     {
         using (var game = Started())
         {
@@ -218,7 +218,7 @@ public class RunTests
     }
 
     [Fact]
-    public void Job12_FuelDrainsAndItemsFillUpToTheTank()
+    public void FuelDrainsAndItemsFillUpToTheTank()
     {
         using (var game = Started())
         {
@@ -238,7 +238,7 @@ public class RunTests
     }
 
     [Fact]
-    public void Job13_RunningDryWarnsAt30And10PercentThenEndsTheRun()
+    public void RunningDryWarnsAt30And10PercentThenEndsTheRun()
     {
         using (var game = Started())
         {
@@ -267,7 +267,7 @@ public class RunTests
     }
 
     [Fact]
-    public void Job14_DrivingOffTheSideEndsWasted()
+    public void DrivingOffTheSideEndsWasted()
     {
         using (var game = Started())
         {
@@ -280,7 +280,7 @@ public class RunTests
     }
 
     [Fact]
-    public void Job15_PauseStopsTimeAndResumeGoesOn()
+    public void PauseStopsTimeAndResumeGoesOn()
     {
         using (var game = Started())
         {
@@ -299,7 +299,7 @@ public class RunTests
     }
 
     [Fact]
-    public void Job16_CountersRollUpThenRetryAndHome()
+    public void CountersRollUpThenRetryAndHome()
     {
         using (var game = Started())
         {

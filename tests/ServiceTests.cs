@@ -5,7 +5,7 @@ using TaxiHost;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 27 to 34: free coins, the rewarded video, the game-over counter, leaderboard,
+/// <summary>Free coins, the rewarded video, the game-over counter, leaderboard,
 /// achievements, analytics and the cloud save, and the rules they rest on.</summary>
 public class ServiceTests
 {
@@ -53,7 +53,7 @@ public class ServiceTests
     }
 
     [Fact]
-    public void Job27_FreeCoinPaysAndTheButtonCountsDown()
+    public void FreeCoinPaysAndTheButtonCountsDown()
     {
         using (var game = new Game().Town())
         {
@@ -68,7 +68,7 @@ public class ServiceTests
     }
 
     [Fact]
-    public void Job28_33_VideoOnTheResultPays500AndAnalyticsPrint()
+    public void VideoOnTheResultPays500AndAnalyticsPrint()
     {
         using (var game = new Game().Town())
         {
@@ -91,7 +91,7 @@ public class ServiceTests
     }
 
     [Fact]
-    public void Job29_SecondGameOverAsksToRateThirdShowsAnInterstitial()
+    public void SecondGameOverAsksToRateThirdShowsAnInterstitial()
     {
         using (var game = new Game().Town())
         {
@@ -118,7 +118,7 @@ public class ServiceTests
     }
 
     [Fact]
-    public void Job30_LeaderboardRowsAllAndTodayOwnRowYellow()
+    public void LeaderboardRowsAllAndTodayOwnRowYellow()
     {
         using (var game = new Game(player: "Kim").Town())
         {
@@ -139,7 +139,7 @@ public class ServiceTests
     }
 
     [Fact]
-    public void Job31_DeliveriesAndKillsAdvanceAchievements()
+    public void DeliveriesAndKillsAdvanceAchievements()
     {
         using (var game = new Game().Town())
         {
@@ -170,7 +170,7 @@ public class ServiceTests
     static string Snapshot(string services) { return Directory.GetFiles(Path.Combine(services, "snapshots")).Single(); }
 
     [Fact]
-    public void Job32_34_GameOverUploadsTheSnapshotASecondDeviceRestoresIt()
+    public void GameOverUploadsTheSnapshotASecondDeviceRestoresIt()
     {
         string services = Game.NewFolder();
         int coins;
