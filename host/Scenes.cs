@@ -460,34 +460,34 @@ namespace TaxiHost
         {
             pm.optionUI = Obj("OptionPanel", ui).AddComponent<UIPanel>();
             var panel = pm.optionUI.transform;
-            GameObject o = panel.gameObject;
-            var option = o.AddComponent<global::OptionUI>();
+            GameObject optionObj = panel.gameObject;
+            var option = optionObj.AddComponent<global::OptionUI>();
 
             var input = Obj("CodeInput", panel, -200, 250).AddComponent<UIInput>();
             input.label = option.codeLabel = Label(input.transform, "CodeLabel");
-            Button(panel, "CodeButton", o, "OnClickCode", "OK", 0, 250);
+            Button(panel, "CodeButton", optionObj, "OnClickCode", "OK", 0, 250);
 
-            option.bgmButton = IconButton(panel, "BGM", o, "OnClickBGM", -300, 150);
-            option.sfxButton = IconButton(panel, "SFX", o, "OnClickSFX", 0, 150);
-            option.graphicButton = Button(panel, "Graphic", o, "OnClickGraphic", "", 300, 150);
+            option.bgmButton = IconButton(panel, "BGM", optionObj, "OnClickBGM", -300, 150);
+            option.sfxButton = IconButton(panel, "SFX", optionObj, "OnClickSFX", 0, 150);
+            option.graphicButton = Button(panel, "Graphic", optionObj, "OnClickGraphic", "", 300, 150);
 
-            option.facebookButton = IconButton(panel, "FacebookLogin", o, "OnClickFacebook", -300, 0);
+            option.facebookButton = IconButton(panel, "FacebookLogin", optionObj, "OnClickFacebook", -300, 0);
             option.facebookButton.transform.Find("icon").gameObject.SetActive(false);
             option.facebookButton.GetComponentInChildren<UILabel>().text = "Facebook\nLogin";
             option.facebookButton.transform.Find("icon2").GetComponent<UITexture>().enabled = false;
             Tex(option.facebookButton.transform, "Balloon", true);
-            Button(panel, "FriendButton", o, "OnClickFacebookFriend", null, 0, 0);
-            option.facebookLikeButton = Button(panel, "Like", o, "OnClickLike", null, 300, 0);
+            Button(panel, "FriendButton", optionObj, "OnClickFacebookFriend", null, 0, 0);
+            option.facebookLikeButton = Button(panel, "Like", optionObj, "OnClickLike", null, 300, 0);
             Tex(option.facebookLikeButton.transform, "Balloon", true);
-            option.facebookShareButton = Button(panel, "FacebookShare", o, "OnClickFacebookShare", null, 450, 0);
+            option.facebookShareButton = Button(panel, "FacebookShare", optionObj, "OnClickFacebookShare", null, 450, 0);
             Tex(option.facebookShareButton.transform, "Balloon", true);
 
-            option.restoreButton = Button(panel, "Restore", o, "OnClickRestore", null, -300, -150);
-            Button(panel, "CreditButton", o, "OnClickCredit", SB.GET("credit"), 0, -150);
+            option.restoreButton = Button(panel, "Restore", optionObj, "OnClickRestore", null, -300, -150);
+            Button(panel, "CreditButton", optionObj, "OnClickCredit", SB.GET("credit"), 0, -150);
             option.creditObject = Obj("Credit", panel, 0, 0, 0, false);
             Label(option.creditObject.transform, "CreditText", SB.GET("title"));
-            Button(option.creditObject.transform, "CreditExit", o, "OnClickCreditExit", null, 0, -250);
-            Button(panel, "Exit", o, "OnClickExit", null, 580, 320);
+            Button(option.creditObject.transform, "CreditExit", optionObj, "OnClickCreditExit", null, 0, -250);
+            Button(panel, "Exit", optionObj, "OnClickExit", null, 580, 320);
 
             var friend = Obj("FacebookFriend", Obj("Dialog", panel, 0, -250).transform);
             Label(friend.transform, "Name");

@@ -82,17 +82,17 @@ namespace UnityEngine
             if (intent.action == intentStatics["ACTION_CHOOSER"])
             {
                 sb.Append("[Android] Share chooser \"").Append(Extra(intent, "EXTRA_TITLE")).Append("\":");
-                target = intent.extras.TryGetValue(intentStatics["EXTRA_INTENT"], out object inner) && inner is AndroidJavaObject ij ? ij : null;
+                target = intent.extras.TryGetValue(intentStatics["EXTRA_INTENT"], out object inner) && inner is AndroidJavaObject innerIntent ? innerIntent : null;
             }
             else sb.Append("[Android] startActivity:");
             if (target != null)
             {
                 sb.Append(" action=").Append(target.action);
                 if (target.type != null) sb.Append(" type=").Append(target.type);
-                string s = Extra(target, "EXTRA_STREAM"), t = Extra(target, "EXTRA_TEXT"), j = Extra(target, "EXTRA_SUBJECT");
-                if (s != null) sb.Append(" stream=").Append(s);
-                if (t != null) sb.Append(" text=").Append(t);
-                if (j != null) sb.Append(" subject=").Append(j);
+                string stream = Extra(target, "EXTRA_STREAM"), text = Extra(target, "EXTRA_TEXT"), subject = Extra(target, "EXTRA_SUBJECT");
+                if (stream != null) sb.Append(" stream=").Append(stream);
+                if (text != null) sb.Append(" text=").Append(text);
+                if (subject != null) sb.Append(" subject=").Append(subject);
             }
             EngineHost.Print(sb.ToString());
         }

@@ -313,18 +313,17 @@ namespace UnityEngine
                 if (v is Object) { f.SetValue(dst, Remap(v, map)); continue; }
                 if (v is Array arr)
                 {
-                    var na = (Array)arr.Clone();
+                    var arrayCopy = (Array)arr.Clone();
                     if (!arr.GetType().GetElementType().IsValueType)
-                        for (int i = 0; i < na.Length; i++) na.SetValue(Remap(na.GetValue(i), map), i);
-                    f.SetValue(dst, na);
+                        for (int i = 0; i < arrayCopy.Length; i++) arrayCopy.SetValue(Remap(arrayCopy.GetValue(i), map), i);
+                    f.SetValue(dst, arrayCopy);
                     continue;
                 }
                 if (IsList(v.GetType()))
                 {
-                    var src_l = (IList)v;
-                    var nl = (IList)Activator.CreateInstance(v.GetType());
-                    foreach (var e in src_l) nl.Add(Remap(e, map));
-                    f.SetValue(dst, nl);
+                    var listCopy = (IList)Activator.CreateInstance(v.GetType());
+                    foreach (var e in (IList)v) listCopy.Add(Remap(e, map));
+                    f.SetValue(dst, listCopy);
                     continue;
                 }
                 if (v is Delegate) continue;

@@ -40,8 +40,8 @@ namespace UnityEngine
             }
             else
             {
-                string[] def = { "0 Default", "1 TransparentFX", "2 Ignore Raycast", "4 Water", "5 UI", "8 Player", "9 Car", "10 Police", "11 Building", "12 Ground", "13 Item", "14 Environment" };
-                foreach (var l in def) { int sp = l.IndexOf(' '); d[int.Parse(l.Substring(0, sp))] = l.Substring(sp + 1); }
+                string[] defaultLayers = { "0 Default", "1 TransparentFX", "2 Ignore Raycast", "4 Water", "5 UI", "8 Player", "9 Car", "10 Police", "11 Building", "12 Ground", "13 Item", "14 Environment" };
+                foreach (var l in defaultLayers) { int sp = l.IndexOf(' '); d[int.Parse(l.Substring(0, sp))] = l.Substring(sp + 1); }
             }
             s_layers = d; s_loadedFrom = file;
             return d;

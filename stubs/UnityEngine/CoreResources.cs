@@ -159,7 +159,7 @@ namespace UnityEngine
             Warn(file, c.GetType().Name + " has no member " + member);
         }
 
-        static float F(JsonElement a, int i) => a.GetArrayLength() > i ? a[i].GetSingle() : 0f;
+        static float FloatAt(JsonElement a, int i) => a.GetArrayLength() > i ? a[i].GetSingle() : 0f;
 
         internal static object Convert(JsonElement v, Type t, GameObject self, string file)
         {
@@ -172,10 +172,10 @@ namespace UnityEngine
             if (t == typeof(float)) return v.GetSingle();
             if (t == typeof(double)) return v.GetDouble();
             if (t == typeof(long)) return (long)v.GetDouble();
-            if (t == typeof(Vector3)) return new Vector3(F(v, 0), F(v, 1), F(v, 2));
+            if (t == typeof(Vector3)) return new Vector3(FloatAt(v, 0), FloatAt(v, 1), FloatAt(v, 2));
             if (t == typeof(Quaternion))
-                return v.GetArrayLength() == 4 ? new Quaternion(F(v, 0), F(v, 1), F(v, 2), F(v, 3)) : Quaternion.Euler(F(v, 0), F(v, 1), F(v, 2));
-            if (t == typeof(Color)) return new Color(F(v, 0), F(v, 1), F(v, 2), v.GetArrayLength() > 3 ? F(v, 3) : 1f);
+                return v.GetArrayLength() == 4 ? new Quaternion(FloatAt(v, 0), FloatAt(v, 1), FloatAt(v, 2), FloatAt(v, 3)) : Quaternion.Euler(FloatAt(v, 0), FloatAt(v, 1), FloatAt(v, 2));
+            if (t == typeof(Color)) return new Color(FloatAt(v, 0), FloatAt(v, 1), FloatAt(v, 2), v.GetArrayLength() > 3 ? FloatAt(v, 3) : 1f);
             if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
             {
                 var tr = self.transform.Find(v.GetString());

@@ -180,11 +180,10 @@ namespace UnityEngine
             {
                 msg = "OnCollisionEnter";
                 Vector3 lo = Vector3.Max(me.min, other.min), hi = Vector3.Min(me.max, other.max);
-                Vector3 point = (lo + hi) * 0.5f;
                 arg = new Collision
                 {
                     collider = other.c,
-                    contacts = new[] { new ContactPoint { point = point } },
+                    contacts = new[] { new ContactPoint { point = (lo + hi) * 0.5f } },
                 };
             }
             GameObject go = me.c.gameObject;

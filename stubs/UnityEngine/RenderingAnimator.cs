@@ -7,33 +7,33 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         string state = "";
-        Dictionary<string, object> pars;
-        Animator parsOwner;   // Instantiate copies fields: a copy makes its own parameter table
+        Dictionary<string, object> parameters;
+        Animator parametersOwner;   // Instantiate copies fields: a copy makes its own parameter table
 
         /// <summary>The state last set by Play or CrossFade ("" before).</summary>
         public string CurrentState => state;
 
-        Dictionary<string, object> P
+        Dictionary<string, object> Parameters
         {
             get
             {
-                if (pars == null || !ReferenceEquals(parsOwner, this))
+                if (parameters == null || !ReferenceEquals(parametersOwner, this))
                 {
-                    pars = pars == null ? new Dictionary<string, object>() : new Dictionary<string, object>(pars);
-                    parsOwner = this;
+                    parameters = parameters == null ? new Dictionary<string, object>() : new Dictionary<string, object>(parameters);
+                    parametersOwner = this;
                 }
-                return pars;
+                return parameters;
             }
         }
 
         public void Play(string stateName) { state = stateName; }
         public void CrossFade(string stateName, float transitionDuration) { state = stateName; }
 
-        T Get<T>(string name) => P.TryGetValue(name, out object v) && v is T t ? t : default(T);
+        T Get<T>(string name) => Parameters.TryGetValue(name, out object v) && v is T t ? t : default(T);
 
-        public void SetFloat(string name, float value) { P[name] = value; }
+        public void SetFloat(string name, float value) { Parameters[name] = value; }
         public float GetFloat(string name) => Get<float>(name);
-        public void SetBool(string name, bool value) { P[name] = value; }
+        public void SetBool(string name, bool value) { Parameters[name] = value; }
         public bool GetBool(string name) => Get<bool>(name);
     }
 }

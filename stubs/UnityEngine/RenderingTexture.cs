@@ -38,11 +38,11 @@ namespace UnityEngine
 
         Color Store(Color c)
         {
-            c.r = Q(c.r); c.g = Q(c.g); c.b = Q(c.b); c.a = alpha ? Q(c.a) : 1f;
+            c.r = Quantize(c.r); c.g = Quantize(c.g); c.b = Quantize(c.b); c.a = alpha ? Quantize(c.a) : 1f;
             return c;
         }
 
-        static float Q(float v) => (float)Math.Round(Math.Clamp(v, 0f, 1f) * 255f) / 255f;
+        static float Quantize(float v) => (float)Math.Round(Math.Clamp(v, 0f, 1f) * 255f) / 255f;
 
         public Color GetPixel(int x, int y)
         {
@@ -83,8 +83,8 @@ namespace UnityEngine
                 {
                     Color c = px[y * w + x];
                     int o = row + x * comp;
-                    data[o] = B(c.r); data[o + 1] = B(c.g); data[o + 2] = B(c.b);
-                    if (alpha) data[o + 3] = B(c.a);
+                    data[o] = ToByte(c.r); data[o + 1] = ToByte(c.g); data[o + 2] = ToByte(c.b);
+                    if (alpha) data[o + 3] = ToByte(c.a);
                 }
             }
             using (var ms = new MemoryStream())
@@ -95,7 +95,7 @@ namespace UnityEngine
             }
         }
 
-        static byte B(float v) => (byte)Math.Round(Math.Clamp(v, 0f, 1f) * 255f);
+        static byte ToByte(float v) => (byte)Math.Round(Math.Clamp(v, 0f, 1f) * 255f);
 
         /// <summary>Replaces size and pixels with the decoded image (PNG, JPG...); false if it cannot be read.</summary>
         public bool LoadImage(byte[] data)

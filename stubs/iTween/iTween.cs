@@ -6,7 +6,7 @@ public class iTween : MonoBehaviour
     Vector3 amount;
     float time;
     float elapsed;
-    float done;   // fraction of amount applied so far
+    float appliedFraction;
 
     /// <summary>Turns target by amount (euler degrees, self space) spread over time seconds of scaled time.</summary>
     public static void RotateAdd(GameObject target, Vector3 amount, float time)
@@ -16,18 +16,18 @@ public class iTween : MonoBehaviour
         tween.amount = amount;
         tween.time = time;
         tween.elapsed = 0f;
-        tween.done = 0f;
+        tween.appliedFraction = 0f;
     }
 
     void Update()
     {
         elapsed += Time.deltaTime;
         float t = time > 0f ? Mathf.Clamp01(elapsed / time) : 1f;
-        float step = t - done;
+        float step = t - appliedFraction;
         if (step > 0f)
         {
             transform.Rotate(amount * step);
-            done = t;
+            appliedFraction = t;
         }
         if (t >= 1f) Destroy(this);
     }
