@@ -20,8 +20,7 @@ public class GarageTests
     [Fact]
     public void CarShopDrawsAndChoosesTheNextRunsCar()
     {
-        var game = new Game(seed: 3);
-        using (game)
+        using (var game = new Game(seed: 3))
         {
             PlayerPrefs.SetInt("CurrentCoin", 1500);
             PlayerPrefs.SetInt("car305", 1); // Attacker: 2 seats, DASH
@@ -73,8 +72,7 @@ public class GarageTests
     [Fact]
     public void PassengersScreenLevelsUpWithFullExp()
     {
-        var game = new Game();
-        using (game)
+        using (var game = new Game())
         {
             PlayerPrefs.SetInt("CurrentCoin", 700);
             PlayerPrefs.SetInt("3Exp", 250);

@@ -55,7 +55,7 @@ public class MissionTests
             int bonus = Coins() - before;
             Assert.InRange(bonus, 500, 999);
             Assert.Equal("Get [FFFF00]" + bonus + "[-] coins", game.Text("DialogManager/Message"));
-            Assert.False(Session("MissionBonus").activeInHierarchy);
+            Assert.False(Find("MissionBonus").activeInHierarchy);
 
             game.Run("click Home", "frames 30");
             game.NewRun();
@@ -67,7 +67,7 @@ public class MissionTests
         System.IO.Directory.Delete(data, true);
     }
 
-    static GameObject Session(string name) { return TaxiHost.Session.Find(name); }
+    static GameObject Find(string name) { return TaxiHost.Session.Find(name); }
 
     [Fact]
     public void EachMissionTypeChecksItsOwnCount()

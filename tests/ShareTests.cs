@@ -198,7 +198,7 @@ public class ShareTests
         }
     }
 
-    const string List = "gui 리스트\\n(GetList)";
+    const string PressGetList = "gui 리스트\\n(GetList)";
 
     [Fact]
     public void CrossShockListsAdsCachesIconsOpensTheClickUrlAndChecksRewardsOnResume()
@@ -209,7 +209,7 @@ public class ShareTests
                 Assert.Contains("GUI: AndroidId>" + File.ReadAllText(Path.Combine(game.Data, "android_id")), game.Screen);
                 game.Run("gui 프로그램시작\\nGet_GameStart", "frames 5");
                 Assert.Equal(3, Directory.GetFiles(game.Data, "?.png").Length);
-                game.Run(List, "frames 5");
+                game.Run(PressGetList, "frames 5");
                 string screen = game.Screen;
                 foreach (string text in new[] { "Alpha Run", "Run far", "Beta", "Race", "Gamma", "Think" })
                     Assert.Contains("GUI: " + text + "\n", screen.Replace("\r", ""));
@@ -242,15 +242,15 @@ public class ShareTests
             {
                 // the URL's "/Icon/../Icon/a.png" is served as a.png; the file would go beside the data folder
                 string outside = Path.GetFullPath(Path.Combine(game.Data, "../Icon/a.png"));
-                game.Run(List, "frames 5");
+                game.Run(PressGetList, "frames 5");
                 Assert.Contains("GET /Icon/a.png -> 200 (", server.Log.Last());
                 Assert.False(File.Exists(outside));
-                game.Run(List, "frames 5");
+                game.Run(PressGetList, "frames 5");
                 Assert.Equal(2, server.Log.Count(l => l.StartsWith("GET /Icon/")));
 
                 // an empty list ("0|") keeps the ads already shown
                 server.Ads.Clear();
-                game.Run(List, "frames 5");
+                game.Run(PressGetList, "frames 5");
                 Assert.EndsWith("-> 0|", server.Log.Last());
                 Assert.Contains("GUI: Climber", game.Screen);
             }, "Climber|KU|../Icon/a.png|Climbs out|1|https://example.com/up");
